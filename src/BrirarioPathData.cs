@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brirario
+{
+ [Serializable]
+ class BrirarioPathData
+ {
+  public List<BrirarioPath> brirarioPaths;
+ }
+}

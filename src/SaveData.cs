@@ -1,0 +1,11 @@
+using System;
+
+namespace Brirario
+{
+ [Serializable]
+ class SaveData
+ {
+  public float movementDeadzone;
+  public LevelData[] levelDatas;
+ }
+}
