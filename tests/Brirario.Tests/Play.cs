@@ -1,0 +1,57 @@
+// Test helpers: a fresh scene with its saved data in a temporary folder, and frames at 60 a second.
+using System;
+using System.IO;
+using Brirario.Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Brirario.Tests
+{
+    public abstract class Play : IDisposable
+    {
+        readonly string _folder = Directory.CreateTempSubdirectory("brirario-test-").FullName;
+
+        protected Play()
+        {
+            Application.persistentDataPath = _folder + Path.DirectorySeparatorChar;
+            Host.Reset();
+        }
+
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        /// <summary>Runs frames of 1/60 s for the given real seconds.</summary>
+        protected static void Run(float seconds)
+        {
+            for (int i = 0; i < Math.Round(seconds * 60); i++) Host.Frame(1f / 60f);
+        }
+
+        /// <summary>A level built by the example, started and past its countdown when ready is set.</summary>
+        protected static LevelScene Level(BrirarioLevelManager.LevelTypes type = BrirarioLevelManager.LevelTypes.Trick,
+            string name = "Trick Level", bool ready = true, Action<LevelScene, GameObject> configure = null)
+        {
+            var scene = LevelScene.Build(type, name, 80f, configure);
+            if (ready) Run(4.2f);
+            return scene;
+        }
+
+        /// <summary>A level select scene: the game managers and a level manager of the given name.</summary>
+        protected static BrirarioGameManager Records(string name = "Trick Level")
+        {
+            var managers = new GameObject("GameManagers");
+            managers.SetActive(false);
+            managers.AddComponent<SaveSerial>();
+            var game = managers.AddComponent<BrirarioGameManager>();
+            var level = new GameObject("LevelManager");
+            level.SetActive(false);
+            var levelManager = level.AddComponent<BrirarioLevelManager>();
+            levelManager.LevelType = BrirarioLevelManager.LevelTypes.LevelSelect;
+            levelManager.DisplayName = name;
+            managers.SetActive(true);
+            level.SetActive(true);
+            Host.Frame(1f / 60f);
+            return game;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests
+{
+    public class RecordTests : Play
+    {
+        [Fact]
+        public void J13_SavedRecordsAreSeededSavedFoundAndDeleted()
+        {
+            var game = Records();
+            var save = game.DataRepo;
+            save.LoadGame();
+            Assert.Equal(new[] { "Trick Level", "Race Level", "Battle Level" }, save.levelDatas.Select(l => l.displayName));
+            Assert.Equal(3599f, game.GetSavedBestTimeForLevel("Race Level"));
+
+            game.SaveHiScore(250);
+            save.levelDatas = null;
+            Assert.Equal(250, game.GetSavedHiScoreForLevel("Trick Level"));
+            Assert.Contains("savedScore: 250", save.ToString());
+            Assert.Null(save.FindByName("No Such Level").displayName);
+
+            save.DeleteData();
+            save.LoadGame();
+            Assert.Null(save.levelDatas);
+            Assert.Equal(0.25f, game.GetMovementDeadzone());
+        }
+    }
+}
