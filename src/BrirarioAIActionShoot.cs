@@ -72,6 +72,7 @@ namespace Brirario
 			
 			// Start a coroutine that waits until the raw projectile is found before assigning its speed and owner
 			StartCoroutine(SetBulletSpeedAndOwner());
+			StartCoroutine(DisableTargets());
 		}
 		
 		// This coroutine will run until the projectile we fired is found.

@@ -123,11 +123,16 @@ namespace Brirario
             // For example, a score of 1500 with factor 0.001 adds 1.5 s, capped at
             // BoostMeterDuration. A negative score lowers the meter with no floor.
             var scoreMeterAdd = score * ScoreChargeFactor;
+            var wasFull = BoostMeterDurationLeft >= BoostMeterDuration;
             BoostMeterDurationLeft += scoreMeterAdd;
 
             if (BoostMeterDurationLeft > BoostMeterDuration)
             {
                 BoostMeterDurationLeft = BoostMeterDuration;
+            }
+            if (!wasFull && BoostMeterDurationLeft >= BoostMeterDuration)
+            {
+                BoostFilledFeebacks.PlayFeedbacks();
             }
         }
 

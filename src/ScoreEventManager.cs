@@ -184,7 +184,7 @@ namespace Brirario
             }
             // Flips and grinding score in full every time; other tricks score points divided by
             // how many times they have been done, so three repeats give 1, 1/2 and 1/3.
-            if (trickName == "grinding" || trickName == "frontflip" || trickName == "backflip")
+            if (trickName == "grind" || trickName == "frontflip" || trickName == "backflip")
                 _currentRawComboScore += points;
             else
                 _currentRawComboScore += points / CurrentComboCompletedTrick[trickName];

@@ -35,7 +35,7 @@ namespace Brirario
 		}
 		public bool AreAnyTricksActive()
 		{
-			return !ActiveTricks.ContainsValue(true);
+			return ActiveTricks.ContainsValue(true);
 		}
 
 		public void EnableTrickState(string trickName)
