@@ -120,7 +120,7 @@ namespace Brirario.Example
             var clock = Root("Clock");
             clock.AddComponent<Text>();
             clock.AddComponent<Clock>();
-            Root("CheckPoint").AddComponent<CheckPoint>();
+            Root("CheckPoint", 2).AddComponent<CheckPoint>();
             var checkpoint = Root("CheckpointTrigger", 40, 5);
             scene.Triggers.Add(Area(checkpoint, 2, 20));
             scene.Checkpoint = checkpoint.AddComponent<CheckpointTrigger>();
@@ -310,24 +310,19 @@ namespace Brirario.Example
         /// <summary>The contact part of the physics engine, for the board on the one flat platform.</summary>
         void Contacts()
         {
-            if (!Rider) return;
+            if (!Rider || !Board.activeInHierarchy) return;
             var board = Board;
-            bool touching = false;
-            if (board.activeInHierarchy)
+            Bounds deck = BoardCollider.bounds, ground = Platform.bounds;
+            float top = ground.center.y + ground.extents.y;
+            bool touching = Mathf.Abs(deck.center.x - ground.center.x) <= ground.extents.x && deck.center.y - deck.extents.y <= top + 0.001f;
+            if (touching)
             {
-                Bounds deck = BoardCollider.bounds;
-                Bounds ground = Platform.bounds;
-                float top = ground.center.y + ground.extents.y, bottom = deck.center.y - deck.extents.y;
-                if (Mathf.Abs(deck.center.x - ground.center.x) <= ground.extents.x && bottom <= top + 0.001f)
-                {
-                    touching = true;
-                    board.transform.rotation = Quaternion.identity;
-                    deck = BoardCollider.bounds;
-                    board.transform.position += new Vector3(0, top - (deck.center.y - deck.extents.y), 0);
-                    var body = BoardBody;
-                    body.angularVelocity = 0;
-                    if (body.velocity.y < 0) body.velocity = new Vector2(body.velocity.x, 0);
-                }
+                board.transform.rotation = Quaternion.identity;
+                deck = BoardCollider.bounds;
+                board.transform.position += new Vector3(0, top - (deck.center.y - deck.extents.y), 0);
+                var body = BoardBody;
+                body.angularVelocity = 0;
+                if (body.velocity.y < 0) body.velocity = new Vector2(body.velocity.x, 0);
             }
             if (touching != _boardTouching)
             {
@@ -338,7 +333,7 @@ namespace Brirario.Example
             {
                 Bounds b = area.bounds;
                 Vector3 p = board.transform.position;
-                bool inside = area && board.activeInHierarchy && Mathf.Abs(p.x - b.center.x) <= b.extents.x && Mathf.Abs(p.y - b.center.y) <= b.extents.y;
+                bool inside = area && Mathf.Abs(p.x - b.center.x) <= b.extents.x && Mathf.Abs(p.y - b.center.y) <= b.extents.y;
                 if (inside) Host.Send(area.gameObject, _inside.Add(area) ? "OnTriggerEnter2D" : "OnTriggerStay2D", BoardCollider);
                 else if (_inside.Remove(area)) Host.Send(area.gameObject, "OnTriggerExit2D", BoardCollider);
             }

@@ -36,12 +36,27 @@ namespace Brirario.Tests
             return scene;
         }
 
+        /// <summary>Lifts the board off the platform and holds it there, out of gravity's reach.</summary>
+        protected static void Air(LevelScene scene, float height)
+        {
+            scene.Board.transform.position = new Vector3(scene.Board.transform.position.x, height, 0);
+            scene.BoardBody.gravityScale = 0;
+            scene.BoardBody.velocity = Vector2.zero;
+            Run(0.05f);
+        }
+
+        /// <summary>Raises a trick score as the game's tricks do.</summary>
+        protected static void Trick(string name, float points, bool first = true) =>
+            MoreMountains.Tools.MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, name, points, first));
+
         /// <summary>A level select scene: the game managers and a level manager of the given name.</summary>
         protected static BrirarioGameManager Records(string name = "Trick Level")
         {
             var managers = new GameObject("GameManagers");
             managers.SetActive(false);
             managers.AddComponent<SaveSerial>();
+            managers.AddComponent<PathTraceSerial>();
+            managers.AddComponent<PathTraceManager>();
             var game = managers.AddComponent<BrirarioGameManager>();
             var level = new GameObject("LevelManager");
             level.SetActive(false);
@@ -53,5 +68,13 @@ namespace Brirario.Tests
             Host.Frame(1f / 60f);
             return game;
         }
+    }
+
+    /// <summary>Keeps the events of one type that reach it while it listens.</summary>
+    public sealed class Recorder<T> : MoreMountains.Tools.MMEventListener<T> where T : struct
+    {
+        public readonly System.Collections.Generic.List<T> Events = new System.Collections.Generic.List<T>();
+        public Recorder() => MoreMountains.Tools.MMEventManager.AddListener(this);
+        public void OnMMEvent(T e) => Events.Add(e);
     }
 }
