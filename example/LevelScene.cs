@@ -275,6 +275,7 @@ namespace Brirario.Example
             grind.Audio = Child(rider, "GrindAudio");
             grind.Particle = Child(rider, "GrindParticle");
             grind.grindRb2D = balancerBody;
+            grind.grindTimeout = 0.5f;
             var finesse = rider.AddComponent<BrirarioFinesseTime>();
             finesse.AbilityStartFeedbacks = Fx(fx, "FinesseStart");
             finesse.AbilityStopFeedbacks = Fx(fx, "FinesseStop");
