@@ -213,13 +213,15 @@ namespace Brirario
             };
 
             /// <summary>
-            /// Matching is by full type name only; the assembly name is ignored.
+            /// Matching is by full type name, or by the type that name resolves to, since a generic
+            /// type's full name holds the assembly of its arguments, which differs between runtimes;
+            /// the assembly name is ignored.
             /// </summary>
             public override Type BindToType(string assemblyName, string typeName)
             {
                 foreach (var allowed in AllowedTypes)
                 {
-                    if (allowed.FullName == typeName)
+                    if (allowed.FullName == typeName || allowed == Type.GetType(typeName))
                     {
                         return allowed;
                     }
