@@ -19,7 +19,12 @@ namespace Brirario.Tests
             Host.Reset();
         }
 
-        public void Dispose() => Directory.Delete(_folder, true);
+        /// <summary>Fails the test when the game's code threw during its frames.</summary>
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+            Assert.Empty(Host.Exceptions);
+        }
 
         /// <summary>Runs frames of 1/60 s for the given real seconds.</summary>
         protected static void Run(float seconds)
