@@ -190,5 +190,105 @@ namespace Brirario.Tests
             Assert.True(shooter.GetComponent<AIBrain>().enabled);
             Assert.Equal(0, counts.MeleeKills + counts.ProjectileKills);
         }
+        static BossAIBrain BossPrefab(out List<BossWeaponAIBrain> weapons)
+        {
+            var boss = Host.Prefab("Boss");
+            var brain = boss.AddComponent<BossAIBrain>();
+            brain.MinTimeBetweenAttacks = brain.MaxTimeBetweenAttacks = 0;
+            brain.DeathDelayTime = 0.5f;
+            var sync = boss.AddComponent<CameraPlayerSyncObject>();
+            sync.ModelContainer = LevelScene.Child(boss, "Model").transform;
+            sync.VerticalOscillationAmplitude = 0;
+            sync.enabled = false;
+            boss.AddComponent<Health>();
+            for (int i = 0; i < 2; i++)
+            {
+                var weapon = LevelScene.Child(boss, "Weapon" + i, i * 4, 0);
+                var weaponBrain = weapon.AddComponent<BossWeaponAIBrain>();
+                weaponBrain.BossAIBrain = brain;
+                weapon.AddComponent<BrirarioBossWeaponHealth>().InitialHealth = 1;
+                var glove = LevelScene.Child(weapon, "Glove", 0, -1);
+                glove.tag = "AttackingMeleeEnemies";
+                glove.AddComponent<BoxCollider2D>();
+                glove.AddComponent<LineRenderer>();
+                glove.AddComponent<BossBoxingGlove>();
+                var damage = glove.AddComponent<BrirarioMeleeDamageOnTouch>();
+                damage.enabled = false;
+                damage.Owner = weapon;
+                var idle = weapon.AddComponent<AIActionBossMeleeDoNothing>();
+                idle.AttackObject = glove;
+                var initiate = weapon.AddComponent<AIActionBossInitiateAttack>();
+                initiate.InitateAttackFeedbacks = LevelScene.Fx(weapon, "Initiate");
+                initiate.TellEmitter = LevelScene.Child(weapon, "Tell");
+                var attack = weapon.AddComponent<AIActionBossMeleeAttack>();
+                attack.AttackObject = glove;
+                attack.AttackFeedbacks = LevelScene.Fx(weapon, "Attack");
+                var self = weapon.AddComponent<AIActionBossMeleeAttackSelf>();
+                self.TravelTime = 0.3f;
+                self.AttackObject = glove;
+                self.DeflectFeedbacks = LevelScene.Fx(weapon, "Deflect");
+                weaponBrain.States.AddRange(new[] { State("Idle", idle), State("InitiateAttack", initiate), State("Attack", attack), State("AttackSelf", self) });
+                brain.WeaponBrains.Add(weaponBrain);
+            }
+            weapons = brain.WeaponBrains;
+            return brain;
+        }
+
+        [Fact]
+        public void J18_BossSpawnsAtTheCameraAttacksWhenTheRiderLeavesTheGroundAndDiesAfterItsWeapons()
+        {
+            GameObject sensor = null;
+            var scene = Level(LevelTypes.Boss, "Boss Level", configure: (s, level) =>
+            {
+                var prefab = s.LevelManager.BrirarioPlayerPrefabs[0];
+                prefab.GetComponent<BrirarioController>().body.AddComponent<BrirarioBody>().DeflectionManager = prefab.GetComponent<DeflectionManager>();
+                level.AddComponent<PlatformSpawnManager>();
+                var manager = level.AddComponent<BossManager>();
+                manager.Camera = s.CameraController.GetComponent<Camera>();
+                manager.BrirarioCameraController = s.CameraController;
+                manager.BossPrefab = BossPrefab(out _).gameObject;
+                sensor = new GameObject("BossSensor");
+                sensor.AddComponent<CircleCollider2D>().radius = 0.3f;
+                sensor.AddComponent<BossAttackTriggerSensor>().PlatformMask = LevelScene.PlatformMask;
+            });
+            var trigger = new GameObject("BossTrigger").AddComponent<BossSpawnTrigger>();
+            trigger.bossSpawnPoint = LevelScene.Child(trigger.gameObject, "SpawnPoint", 30, 10).transform;
+            Host.Send(trigger.gameObject, "OnTriggerEnter2D", scene.BoardCollider);
+            var boss = Object.FindObjectOfType<BossAIBrain>();
+            Assert.Same(scene.CameraController.transform, boss.transform.parent);
+            Assert.True(boss.GetComponent<CameraPlayerSyncObject>().enabled);
+            Run(0.1f);
+            Assert.True(boss.IsAttackQueued);
+            Host.Send(sensor, "OnTriggerExit2D", scene.Platform);
+            Assert.True(boss.IsAttackQueued);
+
+            Air(scene, 5);
+            sensor.transform.position = scene.Board.transform.position;
+            Host.Send(sensor, "OnTriggerExit2D", scene.Platform);
+            var weapon = boss.WeaponBrains.Single(w => w.CurrentState.StateName == "InitiateAttack");
+            Assert.False(boss.IsAttackQueued);
+            Run(0.3f);
+            Assert.Equal("Attack", weapon.CurrentState.StateName);
+            var glove = weapon.transform.Find("Glove");
+            Assert.True(glove.GetComponent<LineRenderer>().enabled);
+            Hold("ShootAxis", "Interact", true);
+            Run(0.1f);
+            Host.Send(scene.Controller.body, "OnTriggerEnter2D", glove.GetComponent<Collider2D>());
+            Assert.Equal("AttackSelf", weapon.CurrentState.StateName);
+            Run(0.4f);
+            Assert.Equal(0f, weapon.GetComponent<Health>().CurrentHealth);
+            Assert.False(weapon.enabled);
+            Assert.False(glove.GetComponent<LineRenderer>().enabled);
+
+            Run(1f);
+            var bossHealth = boss.GetComponent<Health>();
+            Assert.True(bossHealth.CurrentHealth > 0);
+            Object.FindObjectsOfType<BossWeaponAIBrain>().Single(w => w.enabled).GetComponent<Health>().Kill();
+            Host.Send(sensor, "OnTriggerExit2D", scene.Platform);
+            Run(0.3f);
+            Assert.True(bossHealth.CurrentHealth > 0);
+            Run(0.4f);
+            Assert.Equal(0f, bossHealth.CurrentHealth);
+        }
     }
 }
