@@ -25,6 +25,14 @@ namespace Brirario.Tests
             save.LoadGame();
             Assert.Null(save.levelDatas);
             Assert.Equal(0.25f, game.GetMovementDeadzone());
+
+            save.movementDeadzone = 0.6f;
+            save.SaveGame();
+            var scene = Level();
+            Assert.Equal(0.6f, scene.Controller.MovementDeadzone);
+            Input.SetAxis("Horizontal", -0.5f);
+            Run(0.2f);
+            Assert.False(scene.Controller.IsLunging);
         }
     }
 }

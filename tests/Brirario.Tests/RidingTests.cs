@@ -109,6 +109,25 @@ namespace Brirario.Tests
         }
 
         [Fact]
+        public void J03_PlainJumpOnlyWithinTheGroundedWindow()
+        {
+            var scene = Level(configure: (s, _) => s.LevelManager.BrirarioPlayerPrefabs[0].gameObject.AddComponent<BrirarioJump>());
+            void Tap()
+            {
+                Input.SetKey("Jump", true);
+                Run(2 / 60f);
+                Input.SetKey("Jump", false);
+                Run(2 / 60f);
+            }
+            Tap();
+            Assert.InRange(scene.BoardBody.velocity.y, 5.5f, 6.4f);
+            Air(scene, 10);
+            Run(0.3f);
+            Tap();
+            Assert.Equal(0f, scene.BoardBody.velocity.y);
+        }
+
+        [Fact]
         public void J04_FullTurnInTheAirScoresAFrontflipFacingRight()
         {
             var scene = Level();
