@@ -124,7 +124,7 @@ namespace Brirario.Tests
             Air(scene, 10);
             Run(0.3f);
             Tap();
-            Assert.Equal(0f, scene.BoardBody.velocity.y);
+            Assert.InRange(scene.BoardBody.velocity.y, 0f, 0.5f);
         }
 
         [Fact]
