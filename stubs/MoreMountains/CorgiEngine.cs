@@ -32,15 +32,13 @@ namespace MoreMountains.CorgiEngine
     {
         public MMCameraEventTypes EventType;
         public Character TargetCharacter;
-        public Collider Bounds;
         public static void Trigger(MMCameraEventTypes eventType, Character targetCharacter = null, Collider bounds = null) =>
-            MMEventManager.TriggerEvent(new MMCameraEvent { EventType = eventType, TargetCharacter = targetCharacter, Bounds = bounds });
+            MMEventManager.TriggerEvent(new MMCameraEvent { EventType = eventType, TargetCharacter = targetCharacter });
     }
 
     public struct LevelNameEvent
     {
-        public string LevelName;
-        public static void Trigger(string levelName) => MMEventManager.TriggerEvent(new LevelNameEvent { LevelName = levelName });
+        public static void Trigger(string levelName) => MMEventManager.TriggerEvent(new LevelNameEvent());
     }
 
     public enum PointsMethods { Add, Set }
@@ -102,7 +100,6 @@ namespace MoreMountains.CorgiEngine
         public CharacterTypes CharacterType = CharacterTypes.Player;
         public FacingDirections InitialFacingDirection = FacingDirections.East;
         public GameObject CameraTarget;
-        public Animator CharacterAnimator;
         public bool SendStateChangeEvents = true;
         public bool UseDefaultMecanim = true;
         public MMStateMachine<CharacterStates.MovementStates> MovementState;
@@ -141,7 +138,7 @@ namespace MoreMountains.CorgiEngine
 
         public void AssignAnimator()
         {
-            _animator = CharacterAnimator ? CharacterAnimator : GetComponent<Animator>();
+            _animator = GetComponent<Animator>();
             _animatorParameters = new List<int>();
             InitializeAnimatorParameters();
         }

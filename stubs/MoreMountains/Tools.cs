@@ -150,18 +150,14 @@ namespace MoreMountains.Tools
 
     public struct MMFadeInEvent
     {
-        public float Duration;
-        public Vector3 WorldPosition;
         public static void Trigger(float duration, MMTweenType tween, int id, bool ignoreTimeScale, Vector3 worldPosition) =>
-            MMEventManager.TriggerEvent(new MMFadeInEvent { Duration = duration, WorldPosition = worldPosition });
+            MMEventManager.TriggerEvent(new MMFadeInEvent());
     }
 
     public struct MMFadeOutEvent
     {
-        public float Duration;
-        public Vector3 WorldPosition;
         public static void Trigger(float duration, MMTweenType tween, int id, bool ignoreTimeScale, Vector3 worldPosition) =>
-            MMEventManager.TriggerEvent(new MMFadeOutEvent { Duration = duration, WorldPosition = worldPosition });
+            MMEventManager.TriggerEvent(new MMFadeOutEvent());
     }
 
     public struct MMGameEvent

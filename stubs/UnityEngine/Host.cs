@@ -394,7 +394,7 @@ namespace UnityEngine
         public static float time => _time;
         public static float deltaTime => _inFixedStep ? fixedDeltaTime : _deltaTime;
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
+        internal static float realtimeSinceStartup { get; set; }
         public static int frameCount { get; internal set; }
         public static float timeSinceLevelLoad => Host.TimeSinceLevelLoad;
 

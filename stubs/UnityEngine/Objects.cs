@@ -92,7 +92,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(Type type) => _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
+        internal Component GetComponent(Type type) => _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => Host.Subtree(this).Where(g => g.activeInHierarchy)
@@ -110,7 +110,6 @@ namespace UnityEngine
         public override string name { get => _gameObject.name; set => _gameObject.name = value; }
         public string tag { get => _gameObject.tag; set => _gameObject.tag = value; }
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
     }
@@ -187,7 +186,6 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-        public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
         public Transform root => _parent == null ? this : _parent.root;
 
@@ -247,9 +245,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Log lines go to the console only when the host sets this.</summary>
-        public static bool Echo;
-        public static void Log(object message) { if (Echo) Console.WriteLine(message); }
+        /// <summary>The game's log lines are not shown.</summary>
+        public static void Log(object message) { }
         public static void LogWarning(object message) => Log(message);
         public static void LogError(object message) => Log(message);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

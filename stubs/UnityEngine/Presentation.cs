@@ -38,7 +38,6 @@ namespace UnityEngine
             set => Array.Resize(ref _positions, value);
         }
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
         public void SetPositions(Vector3[] positions) => _positions = (Vector3[])positions.Clone();
     }
 
@@ -111,8 +110,6 @@ namespace UnityEngine
         public static int StringToHash(string name) => name.GetHashCode();
         public void SetBool(int id, bool value) => _values[id] = value;
         public void SetFloat(int id, float value) => _values[id] = value;
-        public bool GetBool(int id) => _values.TryGetValue(id, out var v) && (bool)v;
-        public float GetFloat(int id) => _values.TryGetValue(id, out var v) ? (float)v : 0f;
     }
 
     public sealed class Camera : Behaviour
@@ -159,7 +156,6 @@ namespace UnityEngine.Tilemaps
     public struct TileData
     {
         public Sprite sprite;
-        public Color color;
     }
 
     public class ITilemap { }
@@ -167,13 +163,8 @@ namespace UnityEngine.Tilemaps
     public class Tile : Object
     {
         public Sprite sprite;
-        public Color color = Color.white;
 
-        public virtual void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData)
-        {
-            tileData.sprite = sprite;
-            tileData.color = color;
-        }
+        public virtual void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData) => tileData.sprite = sprite;
     }
 }
 

@@ -224,7 +224,7 @@ namespace Brirario.Tests
             Assert.Equal(scene.LevelManager.CurrentCheckPoint.transform.position, scene.Rider.transform.position);
             Assert.Equal(health.MaximumHealth, health.CurrentHealth);
             Assert.Equal(Conditions.Frozen, scene.Rider.ConditionState.CurrentState);
-            Assert.Equal(PointsMethods.Set, points.Events.Single().PointsMethod);
+            Assert.Equal((PointsMethods.Set, 0), (points.Events.Single().PointsMethod, points.Events.Single().Points));
             Assert.Equal(new[] { CorgiEngineEventTypes.PlayerDeath, CorgiEngineEventTypes.Respawn }, engine.Events.Select(e => e.EventType));
 
             scene.LevelManager.KillPlayer(scene.Rider);

@@ -342,12 +342,16 @@ namespace Brirario.Tests
             Assert.True(game.IsFinesseTimeActive);
             Assert.False(game.IsNormalTime);
             Assert.Equal(0.66f, overlay.GetComponent<SpriteRenderer>().color.r, 2);
+            var finesse = scene.Rider.GetComponent<BrirarioFinesseTime>();
+            Assert.True(finesse.AbilityStartFeedbacks.IsPlaying);
 
             scene.BoardBody.gravityScale = 1;
             Run(3f);
             Assert.Equal(1f, Time.timeScale);
             Assert.True(game.IsNormalTime && !game.IsFinesseTimeActive);
             Assert.Equal(1f, overlay.GetComponent<SpriteRenderer>().color.r);
+            Assert.False(finesse.AbilityStartFeedbacks.IsPlaying);
+            Assert.True(finesse.AbilityStopFeedbacks.IsPlaying);
         }
 
         [Fact]
