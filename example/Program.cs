@@ -46,7 +46,7 @@ namespace Brirario.Example
         {
             var texts = scene.Texts;
             string countdown = $"{scene.Countdown.StatusMessage.text} {scene.Countdown.Countdown.text}".Trim();
-            Console.WriteLine($"{second,2}s | countdown: {countdown,-14} | score: {texts.CommittedScoreText.text,-5} | combo: {texts.CurrentComboScoreText.text,-4} {texts.CurrentComboMultiplierText.text,-3} {texts.CurrentComboTrickNamesText.text,-10} | boost: {scene.BoostBar.BarProgress:P0} | x {scene.Board.transform.position.x:F1}");
+            Console.WriteLine($"{second,2}s | countdown: {countdown,-14} | score: {texts.CommittedScoreText.text,-5} | combo: {texts.CurrentComboScoreText.text,-4} {texts.CurrentComboMultiplierText.text,-3} {texts.CurrentComboTrickNamesText.text,-10} | boost: {scene.BoostBar.BarProgress:P0}");
         }
     }
 }

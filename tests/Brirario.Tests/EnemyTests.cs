@@ -290,5 +290,37 @@ namespace Brirario.Tests
             Run(0.4f);
             Assert.Equal(0f, bossHealth.CurrentHealth);
         }
+        [Fact]
+        public void J17_ShooterLeadsTheRiderAndClearsItsAimTargetAfterTheLeadTime()
+        {
+            var scene = Battle(out _);
+            var bullet = Host.Prefab("Bullet");
+            bullet.AddComponent<Projectile>();
+            var shooter = new GameObject("Shooter");
+            shooter.SetActive(false);
+            shooter.transform.position = new Vector3(20, 10, 0);
+            var weapon = LevelScene.Child(shooter, "Weapon");
+            weapon.AddComponent<WeaponAim>();
+            weapon.AddComponent<ProjectileWeapon>().ProjectilePrefab = bullet;
+            shooter.AddComponent<CharacterHandleWeapon>().CurrentWeapon = weapon.GetComponent<Weapon>();
+            var shoot = shooter.AddComponent<BrirarioAIActionShoot>();
+            var brain = shooter.AddComponent<AIBrain>();
+            brain.States.Add(State("Shoot", shoot));
+            shooter.SetActive(true);
+            scene.BoardBody.velocity = new Vector2(5, 0);
+            Run(2 / 60f);
+            var aim = brain.Target;
+            Assert.NotEqual(scene.Board.transform, aim);
+            Assert.Equal(scene.Board.transform.position.x + 5, aim.position.x, 0);
+            var projectile = Object.FindObjectOfType<Projectile>();
+            Assert.True(projectile.speedManuallySet);
+            Assert.Same(shooter, projectile.shooterObject);
+            Assert.Equal((aim.position - shooter.transform.position).magnitude * 10, projectile.Speed, 2);
+            Assert.Equal((aim.position - weapon.transform.position).normalized, projectile.Direction);
+            Run(0.9f);
+            Assert.True(aim);
+            Run(0.3f);
+            Assert.False(aim);
+        }
     }
 }
