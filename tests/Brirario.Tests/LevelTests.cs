@@ -59,7 +59,7 @@ namespace Brirario.Tests
             var scene = Level();
             scene.GameManager.SaveHiScore(150);
             Trick("nosegrab", 150);
-            MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.WriteScore));
+            WriteScore();
             RideToFinish(scene);
             Assert.Equal("Sorry, try to beat the high score:", scene.TrickSplash.ScoreStatusMessage.text);
             Assert.Equal("150", scene.TrickSplash.PreviousHighScore.text);
@@ -193,10 +193,7 @@ namespace Brirario.Tests
             float[] visited = new float[3];
             for (int i = 0; i < 3; i++)
             {
-                Input.SetKey("Swim", true);
-                Run(2 / 60f);
-                Input.SetKey("Swim", false);
-                Run(2 / 60f);
+                Press("Swim");
                 visited[i] = scene.Board.transform.position.x;
             }
             Assert.Equal(new[] { 2f, 30f, 2f }, visited);

@@ -15,7 +15,8 @@ namespace Brirario.Tests
 
         protected Play()
         {
-            Application.persistentDataPath = _folder + Path.DirectorySeparatorChar;
+            // Like Unity's, the path has no trailing separator; the game's files are named after it.
+            Application.persistentDataPath = Path.Combine(_folder, "data");
             Host.Reset();
         }
 
@@ -53,6 +54,19 @@ namespace Brirario.Tests
         /// <summary>Raises a trick score as the game's tricks do.</summary>
         protected static void Trick(string name, float points, bool first = true) =>
             MoreMountains.Tools.MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, name, points, first));
+
+        /// <summary>Commits the combo, as a safe landing does.</summary>
+        protected static void WriteScore() =>
+            MoreMountains.Tools.MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.WriteScore));
+
+        /// <summary>Presses a button for two frames and lets it go for two.</summary>
+        protected static void Press(string button)
+        {
+            Input.SetKey(button, true);
+            Run(2 / 60f);
+            Input.SetKey(button, false);
+            Run(2 / 60f);
+        }
 
         /// <summary>A level select scene: the game managers and a level manager of the given name.</summary>
         protected static BrirarioGameManager Records(string name = "Trick Level")

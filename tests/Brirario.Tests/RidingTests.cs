@@ -112,18 +112,11 @@ namespace Brirario.Tests
         public void J03_PlainJumpOnlyWithinTheGroundedWindow()
         {
             var scene = Level(configure: (s, _) => s.LevelManager.BrirarioPlayerPrefabs[0].gameObject.AddComponent<BrirarioJump>());
-            void Tap()
-            {
-                Input.SetKey("Jump", true);
-                Run(2 / 60f);
-                Input.SetKey("Jump", false);
-                Run(2 / 60f);
-            }
-            Tap();
+            Press("Jump");
             Assert.InRange(scene.BoardBody.velocity.y, 5.5f, 6.4f);
             Air(scene, 10);
             Run(0.3f);
-            Tap();
+            Press("Jump");
             Assert.InRange(scene.BoardBody.velocity.y, 0f, 0.5f);
         }
 
@@ -207,7 +200,7 @@ namespace Brirario.Tests
             scene.Score.AddPickupMultiplier(2);
             Assert.Equal("X 2", texts.PickupMultiplierText.text);
 
-            MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.WriteScore));
+            WriteScore();
             Assert.Equal(2220, scene.Score.CommittedScore);
             Assert.Equal(2.37f, boost.BoostMeterDurationLeft, 3);
             Assert.Equal(new[] { "", "", "", "" }, new[] { texts.CurrentComboMultiplierText.text, texts.CurrentComboScoreText.text, texts.CurrentComboTrickNamesText.text, texts.PickupMultiplierText.text });
@@ -221,7 +214,7 @@ namespace Brirario.Tests
         public void J06_FinesseDoublesPointsTheCommitRoundsUpAndAnEmptyComboCommitsNothing()
         {
             var scene = Level();
-            MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.WriteScore));
+            WriteScore();
             Assert.Equal(0, scene.Score.CommittedScore);
             Assert.Equal(0, scene.Score.ScoreFeedbacks.PlayCount);
             scene.Score.AddPickupMultiplier(0.5f);
@@ -233,7 +226,7 @@ namespace Brirario.Tests
             Run(1 / 60f);
             Trick("tailgrab", 10.2f);
             Assert.Equal(20.4f + 5.1f, scene.Score.CurrentComboScore, 3);
-            MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.WriteScore));
+            WriteScore();
             Assert.Equal(26, scene.Score.CommittedScore);
         }
 
@@ -372,20 +365,13 @@ namespace Brirario.Tests
         public void J11_PauseButtonFreezesAndRestores()
         {
             var scene = Level();
-            void PressPause()
-            {
-                Input.SetKey("Pause", true);
-                Run(2 / 60f);
-                Input.SetKey("Pause", false);
-                Run(2 / 60f);
-            }
-            PressPause();
+            Press("Pause");
             Assert.Equal(0f, Time.timeScale);
             Assert.True(scene.GameManager.Paused);
             Assert.True(scene.Gui.PauseScreen.activeSelf);
             Assert.Equal(Conditions.Paused, scene.Rider.ConditionState.CurrentState);
             Assert.Equal(0f, scene.LevelManager.AmbianceAudioSource.pitch);
-            PressPause();
+            Press("Pause");
             Assert.Equal(1f, Time.timeScale);
             Assert.False(scene.GameManager.Paused);
             Assert.False(scene.Gui.PauseScreen.activeSelf);
@@ -399,7 +385,7 @@ namespace Brirario.Tests
             var scene = Level();
             scene.GameManager.SaveHiScore(100);
             Trick("nosegrab", 150);
-            MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.WriteScore));
+            WriteScore();
             Air(scene, 3);
             scene.Board.transform.position = new Vector3(80, 3, 0);
             Run(0.2f);
