@@ -1,7 +1,9 @@
 // Builds in code what a level scene of the game holds, from the game's own classes, and plays the
 // physics engine's contact part for its one flat platform: it keeps the board from sinking into the
 // platform and calls the collision and trigger callbacks where Unity would. The example and the
-// tests use it.
+// tests use it. The stand-in physics has no joints: in place of the joint that holds the rider's
+// body on the board, the body's Rigidbody2D is frozen (FreezeAll), so it moves with the board; the
+// rail connector and balancer bodies have no gravity.
 using System;
 using System.Collections.Generic;
 using Cinemachine;
@@ -192,8 +194,9 @@ namespace Brirario.Example
 
             var body = Child(board, "Body", 0, 1f);
             var bodyBody = body.AddComponent<Rigidbody2D>();
-            bodyBody.gravityScale = 0;
-            bodyBody.drag = 5f;
+            bodyBody.constraints = RigidbodyConstraints2D.FreezeAll;
+            body.AddComponent<BoxCollider2D>().isTrigger = true;
+            var brirarioBody = body.AddComponent<BrirarioBody>();
             var model = Child(body, "ModelContainer");
             var bodyFeedbacks = Child(body, "BodyFeedbacks");
             var chargeSprite = Child(body, "JumpChargeSprite");
@@ -255,6 +258,7 @@ namespace Brirario.Example
             deflection.ProjectileDeflectionFeedbacks = Fx(fx, "ProjectileDeflection");
             deflection.PlayerDamagedByProjectileFeedbacks = Fx(fx, "DamagedByProjectile");
             deflection.DeflectionBeam = Child(rider, "DeflectionBeam").AddComponent<LineRenderer>();
+            brirarioBody.DeflectionManager = deflection;
             rider.AddComponent<Health>();
             rider.AddComponent<BrirarioPause>();
 

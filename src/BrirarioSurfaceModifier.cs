@@ -147,15 +147,14 @@ namespace Brirario
             // before the removal below runs.
             var isRemoving = false;
             var placeInArray = 0;
-            var i = 0;
 
             // Iterate through all modifier targets and apply force, 
             // Checking to see if cooldown is exceeded
-            foreach (var target in _brirarioTargets)
+            for (var i = 0; i < _brirarioTargets.Count; i++)
             {
-                // When the entry is a reference type, the timestamp writes below change the stored
-                // entry.
-                var currentTarget = target;
+                // The entry is a struct copy, written back into the list below once its
+                // timestamps change.
+                var currentTarget = _brirarioTargets[i];
                 
                 // Destroying self null check, causes error without. 
                 if (_brirarioController == null)
@@ -186,7 +185,7 @@ namespace Brirario
                         _brirarioController.ApplyImpulseForce(new Vector2(AddedForce.x, 0));
                     }
                     
-                    currentTarget.LastForceAppliedAt.MMSetX(Time.time);
+                    currentTarget.LastForceAppliedAt = currentTarget.LastForceAppliedAt.MMSetX(Time.time);
                 }
                 if (Time.time - currentTarget.LastForceAppliedAt.y > ForceApplicationCooldownDuration.y)
                 {
@@ -202,8 +201,10 @@ namespace Brirario
                         _brirarioController.ApplyImpulseForce(new Vector2(0, AddedForce.y));
                     }
 
-                    currentTarget.LastForceAppliedAt.MMSetY(Time.time);
+                    currentTarget.LastForceAppliedAt = currentTarget.LastForceAppliedAt.MMSetY(Time.time);
                 }
+
+                _brirarioTargets[i] = currentTarget;
             }
 
             // Removal happens after the loop so the list is not changed while it is being

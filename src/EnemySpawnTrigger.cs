@@ -28,21 +28,25 @@ namespace Brirario
 		private BoxCollider2D _collider2D;
 
 		/// <summary>
-		/// Each player entry spawns one enemy and hands its brain to the attack point, replacing
-		/// any earlier brain. It then targets the carrier's first free slot and deactivates this
-		/// trigger, so it fires once until it is re-enabled.
+		/// Each player entry takes the carrier's first free slot, spawns one enemy there and hands
+		/// its brain to the attack point, replacing any earlier brain. With no free slot nothing is
+		/// spawned and this trigger is destroyed. It then deactivates this trigger, so it fires
+		/// once until it is re-enabled.
 		/// </summary>
 		public void OnTriggerEnter2D(Collider2D collider2D)
 		{
 			if (collider2D.gameObject.tag == "Player")
 			{
-				GameObject spawnedEnemy = Instantiate(enemyPrefab, enemySpawnPoint.position, Quaternion.identity);
-				AIBrain enemyBrain = spawnedEnemy.GetComponent<AIBrain>();
-				EnemyAttackPoint.enemyBrain = enemyBrain;
+				GameObject slot = EnemyCarrier.FirstAvailableSlot();
 
-				enemyBrain.Target = EnemyCarrier.FirstAvailableSlot().transform;
+				if (slot) {
+					GameObject spawnedEnemy = Instantiate(enemyPrefab, enemySpawnPoint.position, Quaternion.identity);
+					AIBrain enemyBrain = spawnedEnemy.GetComponent<AIBrain>();
+					EnemyAttackPoint.enemyBrain = enemyBrain;
 
-				if (!enemyBrain.Target) {
+					enemyBrain.Target = slot.transform;
+				}
+				else {
 					
 					Debug.Log("Too many enemies for this segment");
 					Destroy(gameObject);

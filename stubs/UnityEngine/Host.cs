@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player loop and its static services (Time, Input, Screen,
 // Application, SceneManager). Host plays the engine: it runs the life cycle, coroutines, fixed
-// steps and frames, and delivers the collision and trigger callbacks that a test or example asks for.
+// steps and frames (ending each with Cinemachine's camera drive), and delivers the collision and
+// trigger callbacks that a test or example asks for.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string, int), MethodInfo> Methods = new Dictionary<(Type, string, int), MethodInfo>();
         static float _fixedTime, _levelLoadTime;
         static string _pendingScene;
+        static bool _quit;
 
         /// <summary>Exceptions thrown by the game's code during frames: logged, as Unity does, and kept.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -46,6 +48,7 @@ namespace UnityEngine
             Random.InitState(0);
             _fixedTime = _levelLoadTime = 0;
             _pendingScene = null;
+            _quit = false;
             SceneManager._active = sceneName;
         }
 
@@ -75,6 +78,7 @@ namespace UnityEngine
             CallAll("Update");
             ResumeCoroutines(false);
             CallAll("LateUpdate");
+            Cinemachine.CinemachineVirtualCamera.DriveMainCamera();
             while (PendingDestroys.Count > 0)
             {
                 var batch = PendingDestroys.ToArray();
@@ -109,8 +113,11 @@ namespace UnityEngine
             _pendingScene = sceneName;
         }
 
+        /// <summary>The player quits once: OnApplicationQuit is sent on the first call only, until Reset.</summary>
         internal static void Quit()
         {
+            if (_quit) return;
+            _quit = true;
             foreach (var c in AllComponents.ToArray())
                 if (c is MonoBehaviour && !c._destroyed && c.gameObject.activeInHierarchy)
                     Call(c, "OnApplicationQuit");

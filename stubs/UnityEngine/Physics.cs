@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine's 2D physics, plainly: Rigidbody2D integrates forces, gravity and drag
-// on each fixed step; ray, circle and overlap queries are computed against the enabled box and circle
-// colliders of the scene. No contacts are solved: the host calls the collision and trigger callbacks.
+// Stand-in for the Unity engine's 2D physics, plainly: an impulse changes a Rigidbody2D's velocity at
+// once, and forces, gravity and drag are integrated on each fixed step; ray, circle and overlap
+// queries are computed against the enabled box and circle colliders of the scene. No contacts are
+// solved: the host calls the collision and trigger callbacks.
 using System;
 using System.Linq;
 
@@ -16,8 +17,8 @@ namespace UnityEngine
         public float mass = 1f, drag, angularDrag = 0.05f, gravityScale = 1f, inertia = 1f;
         public Vector2 centerOfMass;
         public RigidbodyConstraints2D constraints;
-        Vector2 _force, _impulse;
-        float _torque, _angularImpulse;
+        Vector2 _force;
+        float _torque;
 
         public Vector2 velocity { get; set; }
         /// <summary>Degrees a second, counter-clockwise.</summary>
@@ -26,34 +27,34 @@ namespace UnityEngine
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (mode == ForceMode2D.Force) _force += force; else _impulse += force;
+            if (mode == ForceMode2D.Force) _force += force; else velocity += force / mass;
         }
 
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (mode == ForceMode2D.Force) _torque += torque; else _angularImpulse += torque;
+            if (mode == ForceMode2D.Force) _torque += torque; else angularVelocity += torque / inertia * Mathf.Rad2Deg;
         }
 
         internal void Step(float dt)
         {
-            Vector2 force = _force, impulse = _impulse;
-            float torque = _torque, angularImpulse = _angularImpulse;
-            _force = _impulse = Vector2.zero;
-            _torque = _angularImpulse = 0;
+            Vector2 force = _force;
+            float torque = _torque;
+            _force = Vector2.zero;
+            _torque = 0;
             if ((constraints & RigidbodyConstraints2D.FreezeAll) == RigidbodyConstraints2D.FreezeAll)
             {
                 velocity = Vector2.zero;
                 angularVelocity = 0;
                 return;
             }
-            Vector2 v = velocity + impulse / mass + (force / mass + Physics2D.gravity * gravityScale) * dt;
+            Vector2 v = velocity + (force / mass + Physics2D.gravity * gravityScale) * dt;
             v *= 1f / (1f + dt * drag);
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
             if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
             velocity = v;
             float w = 0;
             if ((constraints & RigidbodyConstraints2D.FreezeRotation) == 0)
-                w = (angularVelocity + (angularImpulse + torque * dt) / inertia * Mathf.Rad2Deg) / (1f + dt * angularDrag);
+                w = (angularVelocity + torque * dt / inertia * Mathf.Rad2Deg) / (1f + dt * angularDrag);
             angularVelocity = w;
             transform.position += (Vector3)(v * dt);
             if (w != 0) transform.rotation = Quaternion.Euler(0, 0, transform.eulerAngles.z + w * dt);

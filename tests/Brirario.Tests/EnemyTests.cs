@@ -62,33 +62,6 @@ namespace Brirario.Tests
             return shooter;
         }
 
-        static LevelScene Battle(out EnemyCarrier carrier)
-        {
-            EnemyCarrier made = null;
-            var scene = Level(LevelTypes.Battle, "Battle Level", configure: (s, _) =>
-            {
-                var prefab = s.LevelManager.BrirarioPlayerPrefabs[0];
-                var body = prefab.GetComponent<BrirarioController>().body;
-                body.AddComponent<BrirarioBody>().DeflectionManager = prefab.GetComponent<DeflectionManager>();
-                var camera = s.CameraController.GetComponent<Camera>();
-                camera.orthographicSize = 10;
-                var holder = new GameObject("EnemyCarrier");
-                holder.SetActive(false);
-                made = holder.AddComponent<EnemyCarrier>();
-                made.Camera = camera;
-                made.ModelContainer = LevelScene.Child(holder, "Model").transform;
-                made.ModelContainer.localScale = new Vector3(4, 1, 1);
-                made.VerticalOscillationAmplitude = 0;
-                made.BrirarioCameraController = s.CameraController;
-                made.EnemyCount = 3;
-                made.EnemySlotPrefab = Host.Prefab("Slot");
-                made.EnemySlotPrefab.AddComponent<EnemySlot>();
-                s.LevelManager.EnemyCarrier = holder;
-            });
-            carrier = made;
-            return scene;
-        }
-
         static (EnemySpawnTrigger, EnemyAttackPoint) Spawner(EnemyCarrier carrier, GameObject enemy)
         {
             var spawner = new GameObject("Spawner").AddComponent<EnemySpawnTrigger>();
@@ -112,7 +85,6 @@ namespace Brirario.Tests
             var kills = scene.LevelManager.GetComponent<EnemyEventManager>();
             var slots = Object.FindObjectsOfType<EnemySlot>();
             Assert.Equal(3, slots.Length);
-            Assert.Equal(new Vector3(10 * 16f / 9 - 8, 2, 1), carrier.transform.position);
 
             var (spawner, attackPoint) = Spawner(carrier, MeleeEnemy());
             Host.Send(spawner.gameObject, "OnTriggerEnter2D", scene.BoardCollider);
@@ -175,6 +147,7 @@ namespace Brirario.Tests
             Assert.Equal(8f, health.CurrentHealth);
             Assert.Equal(1, counts.MeleePlayerTookDamage);
             Assert.True(scene.Controller.IsTumbling);
+            Assert.Equal(new Vector2(-10, 10) / scene.BoardBody.mass, scene.Controller.CrashingContainer.GetComponent<Rigidbody2D>().velocity);
             Assert.False(enemy.GetComponent<BrirarioDamageOnTouch>().enabled);
             Run(2.1f);
             Assert.False(enemy);
@@ -190,6 +163,21 @@ namespace Brirario.Tests
             Assert.True(shooter.GetComponent<AIBrain>().enabled);
             Assert.Equal(0, counts.MeleeKills + counts.ProjectileKills);
         }
+
+        [Fact]
+        public void J17_ASpawnPastTheCarriersSlotsSpawnsNothingAndRemovesItsTrigger()
+        {
+            var scene = Battle(out var carrier);
+            var enemy = MeleeEnemy();
+            var triggers = Enumerable.Range(0, 4).Select(_ => Spawner(carrier, enemy).Item1).ToArray();
+            foreach (var trigger in triggers) Host.Send(trigger.gameObject, "OnTriggerEnter2D", scene.BoardCollider);
+            Run(0.6f);
+            var carried = Object.FindObjectsOfType<AIActionMoveToCarrierSlot>();
+            Assert.Equal(3, carried.Length);
+            Assert.All(carried, c => Assert.Same(c.GetComponent<AIBrain>().Target, c.transform.parent));
+            Assert.False(triggers[3]);
+        }
+
         static BossAIBrain BossPrefab(out List<BossWeaponAIBrain> weapons)
         {
             var boss = Host.Prefab("Boss");
@@ -240,8 +228,6 @@ namespace Brirario.Tests
             GameObject sensor = null;
             var scene = Level(LevelTypes.Boss, "Boss Level", configure: (s, level) =>
             {
-                var prefab = s.LevelManager.BrirarioPlayerPrefabs[0];
-                prefab.GetComponent<BrirarioController>().body.AddComponent<BrirarioBody>().DeflectionManager = prefab.GetComponent<DeflectionManager>();
                 level.AddComponent<PlatformSpawnManager>();
                 var manager = level.AddComponent<BossManager>();
                 manager.Camera = s.CameraController.GetComponent<Camera>();

@@ -21,7 +21,7 @@ namespace Brirario.Tests
             new GameObject("InputManager").AddComponent<InputManager>();
             new GameObject("MainMenu").AddComponent<MainMenu>();
             Input.SetKey("escape", true);
-            Run(1 / 60f);
+            Run(5 / 60f);
             Input.SetKey("escape", false);
             Assert.Single(game.GetComponent<PathTraceSerial>().FindByName("Main Menu"));
             Input.SetKey("Pause", true);

@@ -42,6 +42,31 @@ namespace Brirario.Tests
             return scene;
         }
 
+        /// <summary>A battle level whose enemy carrier holds three slots, placed from a camera of size 10.</summary>
+        protected static LevelScene Battle(out EnemyCarrier carrier)
+        {
+            EnemyCarrier made = null;
+            var scene = Level(BrirarioLevelManager.LevelTypes.Battle, "Battle Level", configure: (s, _) =>
+            {
+                var camera = s.CameraController.GetComponent<Camera>();
+                camera.orthographicSize = 10;
+                var holder = new GameObject("EnemyCarrier");
+                holder.SetActive(false);
+                made = holder.AddComponent<EnemyCarrier>();
+                made.Camera = camera;
+                made.ModelContainer = LevelScene.Child(holder, "Model").transform;
+                made.ModelContainer.localScale = new Vector3(4, 1, 1);
+                made.VerticalOscillationAmplitude = 0;
+                made.BrirarioCameraController = s.CameraController;
+                made.EnemyCount = 3;
+                made.EnemySlotPrefab = Host.Prefab("Slot");
+                made.EnemySlotPrefab.AddComponent<EnemySlot>();
+                s.LevelManager.EnemyCarrier = holder;
+            });
+            carrier = made;
+            return scene;
+        }
+
         /// <summary>Lifts the board off the platform and holds it there, out of gravity's reach.</summary>
         protected static void Air(LevelScene scene, float height)
         {

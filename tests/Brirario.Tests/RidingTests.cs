@@ -82,7 +82,6 @@ namespace Brirario.Tests
             Input.SetKey("Jump", true);
             Run(0.4f);
             Assert.InRange(jump.ChargeSprite.transform.localScale.x, 0.6f, 0.8f);
-            Assert.True(jump.brirarioBodyRb2d.velocity.y < 0);
             Assert.True(scene.Controller.IsCollidingWithPlatform);
             Input.SetKey("Jump", false);
             Run(3 / 60f);

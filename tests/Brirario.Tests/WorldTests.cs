@@ -20,11 +20,12 @@ namespace Brirario.Tests
         }
 
         [Fact]
-        public void J20_CameraSwapsFramingZoomsWithSpeedAndFollowsTheMouseDrag()
+        public void J20_CameraFollowsAtTheFramingSwapsItZoomsWithSpeedAndFollowsTheMouseDrag()
         {
-            var scene = Level();
+            var scene = Battle(out var carrier);
             var controller = scene.CameraController;
             var camera = controller.GetComponent<CinemachineVirtualCamera>();
+            var main = Camera.main;
             var framing = (CinemachineFramingTransposer)camera.GetCinemachineComponent(CinemachineCore.Stage.Body);
             framing.m_ScreenX = 0.3f;
             controller.OrthographicZoomSpeed = 100;
@@ -34,6 +35,14 @@ namespace Brirario.Tests
             Run(0.1f);
             Assert.Equal(0.3f, framing.m_ScreenX);
             Assert.Equal(MMMaths.Remap(scene.BoardBody.velocity.magnitude, 0, 16, 5, 9), camera.m_Lens.OrthographicSize, 3);
+            Assert.Equal(camera.m_Lens.OrthographicSize, main.orthographicSize);
+            Run(2f);
+            Vector3 followed = scene.Rider.CameraTarget.transform.position;
+            Vector3 framed = main.ScreenToWorldPoint(new Vector3(0.3f * Screen.width, Screen.height / 2f, 0));
+            Assert.Equal(followed.x, framed.x, 3);
+            Assert.Equal(followed.y, framed.y, 3);
+            float size = main.orthographicSize;
+            Assert.True((carrier.transform.position - main.transform.position - new Vector3(size * 16 / 9 - 8, size - 8, 1)).magnitude < 3);
             scene.BoardBody.velocity = new Vector2(-8, 0);
             Run(0.6f);
             Assert.Equal(0.7f, framing.m_ScreenX, 3);
@@ -43,16 +52,17 @@ namespace Brirario.Tests
             Run(0.8f);
             Assert.Equal(0.3f, framing.m_ScreenX, 3);
 
-            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+            Input.mousePosition = new Vector3(Screen.width * 0.75f, Screen.height * 0.75f, 0);
             var navigator = controller.gameObject.AddComponent<MouseNavigator>();
             navigator.mouseTargetPrefab = Host.Prefab("MouseTarget");
             Run(0.1f);
+            Vector3 before = main.transform.position, pointed = main.ScreenToWorldPoint(Input.mousePosition);
             Input.SetKey("mouse 0", true);
             Run(1 / 60f);
             Assert.Null(camera.Follow);
             Assert.False(controller.enabled);
-            Assert.Equal(100f, camera.m_Lens.OrthographicSize);
-            Assert.Equal(Camera.main.ScreenToWorldPoint(Input.mousePosition) / 2, camera.transform.position);
+            Assert.Equal(100f, main.orthographicSize);
+            Assert.Equal((before + pointed) / 2, main.transform.position);
             Input.mousePosition = new Vector3(5, 300, 0);
             Run(1 / 60f);
             Assert.Same(scene.Rider.CameraTarget.transform, camera.Follow);
@@ -62,11 +72,7 @@ namespace Brirario.Tests
         [Fact]
         public void J22_SnowTilesPooledSnowParticlesAndTheDistanceLine()
         {
-            var scene = Level(configure: (s, _) =>
-            {
-                var prefab = s.LevelManager.BrirarioPlayerPrefabs[0];
-                prefab.GetComponent<BrirarioController>().body.AddComponent<BrirarioBody>().DeflectionManager = prefab.GetComponent<DeflectionManager>();
-            });
+            var scene = Level();
             Assert.Equal(15, GameObject.Find("Precipitation").GetComponentsInChildren<SnowSystemContainer>().Length);
             var tile = new GameObject("Tile") { tag = "EnvironmentTriggers" };
             tile.transform.position = new Vector3(100, 0, 0);
@@ -138,7 +144,7 @@ namespace Brirario.Tests
             snow.BackgroundStartLifetime = 9;
             snow.foregroundParticleSystemPrefab = Host.Prefab("Foreground").AddComponent<ParticleSystem>();
             snow.backgroundParticleSystemPrefab = Host.Prefab("Background").AddComponent<ParticleSystem>();
-            Host.Send(snow.gameObject, "OnTriggerEnter2D", scene.Controller.body.GetComponent<Collider2D>() ?? scene.BoardCollider);
+            Host.Send(snow.gameObject, "OnTriggerEnter2D", scene.BoardCollider);
             Assert.Equal(new Vector3(0, 50, 0), snow.foregroundSystem.transform.position);
             Assert.Equal(300f, snow.foregroundSystem.shape.scale.x);
             Assert.Equal(40, snow.foregroundSystem.main.maxParticles);
@@ -154,17 +160,18 @@ namespace Brirario.Tests
         }
 
         [Fact]
-        public void J23_BoostPadAddsTheRiderOncePushesOnThePlatformAndLetsGoOnExit()
+        public void J23_BoostPadAddsTheRiderOncePushesOncePerCooldownOnThePlatformAndLetsGoOnExit()
         {
             var scene = Level();
             var pad = new GameObject("Pad");
             var modifier = pad.AddComponent<BrirarioSurfaceModifier>();
             modifier.ForceApplicationMode = SurfaceModifier.ForceApplicationModes.Impulse;
             modifier.AddedForce = new Vector2(5, 0);
+            modifier.ForceApplicationCooldownDuration = new Vector2(0.25f, 0.25f);
             Host.Send(pad, "OnTriggerEnter2D", scene.BoardCollider);
             Host.Send(pad, "OnTriggerEnter2D", scene.BoardCollider);
-            Run(0.2f);
-            Assert.InRange(scene.BoardBody.velocity.x, 9f, 10f);
+            Run(0.4f);
+            Assert.InRange(scene.BoardBody.velocity.x, 1.8f, 2f);
             Host.Send(pad, "OnTriggerExit2D", scene.BoardCollider);
             float left = scene.BoardBody.velocity.x;
             Run(0.2f);
