@@ -13,7 +13,7 @@ namespace Brirario.Example
         {
             string folder = args.Length > 0 ? args[0] : Directory.CreateTempSubdirectory("brirario-").FullName;
             Directory.CreateDirectory(folder);
-            // Like Unity's, the path has no trailing separator: the game's files are named data*.dat.
+            // The game's files go in a data folder inside the given one.
             Application.persistentDataPath = Path.Combine(folder, "data");
             var scene = LevelScene.Build();
             Console.WriteLine($"Saved data in {folder}");

@@ -14,7 +14,7 @@ namespace Brirario
 		public string TransitionToState = "PostAttackMovement";
 
 		/// <summary>
-		/// Never reset, so a second entry into this state can transition almost at once.
+		/// Reset on each entry, so every visit waits TimeInState after firing.
 		/// </summary>
 		private float timeInStateElapsed;
 
@@ -25,6 +25,7 @@ namespace Brirario
 		/// </summary>
 		public override void OnEnterState()
 		{
+			timeInStateElapsed = 0f;
 			FireProjectile();
 
 			base.OnEnterState();

@@ -12,6 +12,7 @@ namespace Brirario
         public override void OnEnterState()
         {
             _startPosition = transform.localPosition;
+            _timeMovingElapsed = 0;
 						ActionInProgress = true;
         }
 

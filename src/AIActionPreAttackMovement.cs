@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Brirario
 {
 	/// <summary>
-	/// Waits timeInState seconds, then goes to TransitionToState. Elapsed time is never reset, so
-	/// it only delays once per instance.
+	/// Waits timeInState seconds, then goes to TransitionToState. Elapsed time is reset on each
+	/// entry, so every visit waits the full time.
 	/// </summary>
 	[AddComponentMenu("Brirario/Enemies/AI/Actions/AI Action Pre Attack Movement")]
 	public class AIActionPreAttackMovement : AIAction
@@ -19,6 +19,7 @@ namespace Brirario
 
 		public override void OnEnterState()
 		{
+			timeInStateElapsed = 0f;
 			StartMovement();
 
 			base.OnEnterState();

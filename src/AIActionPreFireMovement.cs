@@ -14,8 +14,8 @@ namespace Brirario
         private Vector3 _spriteStartScale = new Vector3(0,0,0);
 
         /// <summary>
-        /// The flags and timer persist across entries, so the tell feedback plays only on the first
-        /// entry for each instance.
+        /// The timer and the tell flag are reset on each entry, so every visit plays the tell and
+        /// the move.
         /// </summary>
         private float _totalTimeElapsed = 0;
 
@@ -32,6 +32,8 @@ namespace Brirario
         {
 						transform.parent = _brain.Target;
             _startPosition = Vector3.zero;
+            _totalTimeElapsed = 0;
+            _tellStarted = false;
 						base.OnEnterState();
         }
 

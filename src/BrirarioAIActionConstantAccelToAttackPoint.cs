@@ -61,10 +61,10 @@ namespace Brirario
 			// Now that we start with the right velocity, factor in the additional acceleration required
 			// To get where we're going, and composite that with the player's velocity from the last frame
 			var relativeAccel = snowboardRb2D.mass * ((Vector3)snowboardRb2D.velocity - snowboardVLastFrame);
-			// Runs from PerformAction, which is not necessarily a fixed step, yet it is scaled by
-			// fixedDeltaTime.
+			// Runs from PerformAction once a frame, so it is scaled by the frame's time and the
+			// force gathered before each physics step does not depend on the frame rate.
 			rigidbody2D.AddForce( 2 * (accelRate + relativeAccel * rigidbody2D.mass) *
-			                      Time.fixedDeltaTime / timeInState);
+			                      Time.deltaTime / timeInState);
 			
 			// Cache the value for next frame so we can use it in calculations
 			snowboardVLastFrame = snowboardRb2D.velocity;

@@ -21,6 +21,7 @@ namespace Brirario
         public override void OnEnterState()
         {
             _characterFly.FlySpeed = 1;
+            elapsedTime = 0;
 
             // A helper object stands in as the brain's target. The random name only keeps
             // instances apart and carries no meaning.

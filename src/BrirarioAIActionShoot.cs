@@ -91,6 +91,7 @@ namespace Brirario
 				{
 					smokeObject = bullet.gameObject;
 					bullet.speedManuallySet = true;
+					break;
 				}
 			}
 			
@@ -111,9 +112,9 @@ namespace Brirario
 				Debug.Log(Projectile.shooterObject);
 				
 				var distance = predictedPlayerLocation - this.transform.position;
-				// Speed grows with both distance and lead time. For example, a distance of 3 with
-				// a lead time of 1 gives 30.
-				Projectile.Speed = distance.magnitude * 10 * playerLeadTime;
+				// Speed grows with distance and shrinks with lead time, so the shot arrives in the
+				// lead time. For example, a distance of 3 with a lead time of 1 gives 30.
+				Projectile.Speed = distance.magnitude * 10 / playerLeadTime;
 			}
 		}
 

@@ -70,7 +70,8 @@ namespace Brirario
 
             timeHoldingMove += Time.deltaTime;
             // Re-pressing during the release window cancels the pending disable.
-            StopCoroutine("ReleaseSkillMove");
+            StopCoroutine("SetSkillMoveSafeToLand");
+            deactivatingSkillMove = false;
             _brirarioController.enableTrickState(trickName);
             if(timeHoldingMove >= timeToActivate){ //accumulate points after holding skill move for x seconds
                 if(!hasPlayedFirstTrickHoldFeedbacks){

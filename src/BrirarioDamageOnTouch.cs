@@ -100,8 +100,9 @@ namespace Brirario
             }
             
             // Damage Enemies
-            _colliderHealth = collider.gameObject.transform.parent.gameObject.MMGetComponentNoAlloc<Health>();
-            if (_colliderHealth == null)
+            Transform colliderParent = collider.gameObject.transform.parent;
+            _colliderHealth = colliderParent ? colliderParent.gameObject.MMGetComponentNoAlloc<Health>() : null;
+            if (_colliderHealth == null && collider.gameObject.MMGetComponentNoAlloc<Health>() != null)
             {
                 _colliderHealth = collider.gameObject.MMGetComponentNoAlloc<Health>();
                 OnCollideWithDamageableEnemy(_colliderHealth, collider);

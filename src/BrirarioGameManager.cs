@@ -138,8 +138,8 @@ namespace Brirario
             }
             else
             {
-                // UnPause also toggles the character pause, and the line below toggles it again,
-                // giving two toggles on this path.
+                // UnPause already unpauses the character. ToggleCharacterPause below sets the
+                // character from Paused, so it unpauses it again and the rider stays unpaused.
                 UnPause(pauseMethod);
             }
             
@@ -181,9 +181,8 @@ namespace Brirario
                 .GetComponent<Clock>().TotalLevelPlaytime;
             
             var savedTime = GetSavedBestTime();
-            // A float never equals null, so this fallback never runs. An unset saved time of 0
-            // means no run time is lower.
-            if(savedTime.Equals(null)) 
+            // An unset saved time of 0 means no best time yet, so any run time is lower.
+            if(savedTime.Equals(0f)) 
                 savedTime = 100000000000;
 
             // The old best time is kept for the GUI event, so the screen can compare it against

@@ -93,8 +93,8 @@ namespace Brirario
         /// <param name="collider"></param>
         protected override void OnTriggerExit2D(Collider2D collider)
         {
-            // Skip if body collider trigger
-            if (collider.gameObject.gameObject.name == "Body")
+            // Skip any collider but the snowboard's, as on entry
+            if (collider.gameObject.gameObject.name != "Snowboard Collider")
                 return;
             
             // The exit uses the last controller stored on entry, not one taken from the exiting
@@ -143,8 +143,8 @@ namespace Brirario
                 || !_brirarioController.IsCollidingWithPlatform)
                 return;
 
-            // A dead character is flagged for removal here, but the return inside the loop leaves
-            // before the removal below runs.
+            // A dead character is flagged for removal here; the loop stops and the removal below
+            // runs.
             var isRemoving = false;
             var placeInArray = 0;
 
@@ -165,7 +165,7 @@ namespace Brirario
                 {
                     isRemoving = true;
                     placeInArray = i;
-                    return;
+                    break;
                 }
 
 

@@ -14,8 +14,8 @@ namespace Brirario
 
         protected override bool IsButtonComboPressed()
         {
-            // The trick fires only while the mod-1 axis is held and the glide button is in its
-            // first-press state, so holding glide from before does not retrigger it.
+            // Like the other air tricks, the combo holds while the mod-1 axis and the glide button
+            // are both held.
             return IsTrickMod1AxisPressed() && _inputManager.GlideButton.State.CurrentState == ButtonStates.ButtonPressed;
         }
     }

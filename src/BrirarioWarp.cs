@@ -33,8 +33,8 @@ namespace Brirario
 			}
 
 
-			if(_inputManager.SwimButton.State.CurrentState == MMInput.ButtonStates.ButtonDown){
-				// With no checkpoints in the scene, this indexing throws.
+			// With no checkpoints in the scene there is nowhere to warp to.
+			if(_inputManager.SwimButton.State.CurrentState == MMInput.ButtonStates.ButtonDown && CheckPoints.Length > 0){
 				_brirarioController.WarpTo(CheckPoints[activeCheckpointIndex].transform.position);
 				activeCheckpointIndex++;
 				if(activeCheckpointIndex > CheckPoints.Length-1){

@@ -77,6 +77,8 @@ namespace Brirario
         {
             float _deflectionDurationElapsed = 0f;
             Color _currentBeamColor = _startingBeamColor;
+            // Kept for this counterattack, since a later deflection replaces currentFeedbacks.
+            GameObject feedbacks = currentFeedbacks;
 
             while (_deflectionDurationElapsed < ProjectileDeflectionDuration)
             {
@@ -121,7 +123,7 @@ namespace Brirario
             // Setting the position count to zero hides the beam until the next deflection.
             DeflectionBeam.positionCount = 0;
 
-            Destroy(currentFeedbacks);
+            Destroy(feedbacks);
 
             yield return null;
         }

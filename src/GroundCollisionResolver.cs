@@ -263,7 +263,7 @@ namespace Brirario
 		{
 			if (_isFadingGlideSound)
 			{
-				yield return null;
+				yield break;
 			}
 			
 			_isFadingGlideSound = true;
@@ -369,6 +369,7 @@ namespace Brirario
 
 		private void OnDrawGizmos()
 		{
+			if (!_brirarioController) return;
 			DrawDebugFor(90, HeadCrashRayDistance);
 			DrawDebugFor(upRightAngleOffset, ShoulderCrashRayDistance);
 			DrawDebugFor(downRightAngleOffset, BottomCrashRayDistance);

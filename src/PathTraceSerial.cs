@@ -24,9 +24,7 @@ namespace Brirario
         {
             BinaryFormatter formatter = new BinaryFormatter();
             
-            // No separator is added, so the file name is appended directly to the persistent data
-            // path string.
-            FileStream stream = File.Create(Application.persistentDataPath + fileName);
+            FileStream stream = File.Create(Path.Combine(Application.persistentDataPath, fileName));
 
             BrirarioPathData data = new BrirarioPathData();
             data.brirarioPaths = brirarioPaths;
@@ -39,13 +37,13 @@ namespace Brirario
 
         public void LoadPaths()
         {
-            if (File.Exists(Application.persistentDataPath + fileName))
+            if (File.Exists(Path.Combine(Application.persistentDataPath, fileName)))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
                 // The binder limits deserialization to the path save types; anything else in the
                 // file throws instead of being constructed.
                 formatter.Binder = new PathDataBinder();
-                FileStream stream = File.Open(Application.persistentDataPath + fileName, FileMode.Open);
+                using FileStream stream = File.Open(Path.Combine(Application.persistentDataPath, fileName), FileMode.Open);
                 var data = (BrirarioPathData) formatter.Deserialize(stream);
                 brirarioPaths = data.brirarioPaths;
                 stream.Close();
@@ -71,7 +69,7 @@ namespace Brirario
             DeleteData();
             BinaryFormatter formatter = new BinaryFormatter();
             
-            FileStream stream = File.Create(Application.persistentDataPath + fileName);
+            FileStream stream = File.Create(Path.Combine(Application.persistentDataPath, fileName));
 
             BrirarioPathData data = new BrirarioPathData();
             brirarioPaths = new List<BrirarioPath>();
@@ -119,9 +117,9 @@ namespace Brirario
 
         public void DeleteData()
         {
-            if (File.Exists(Application.persistentDataPath + fileName))
+            if (File.Exists(Path.Combine(Application.persistentDataPath, fileName)))
             {
-                File.Delete(Application.persistentDataPath + fileName);
+                File.Delete(Path.Combine(Application.persistentDataPath, fileName));
                 Debug.Log("Data reset complete!");
             }
             else

@@ -34,8 +34,8 @@ namespace Brirario
 
 		private void TilePrecipitationParticleEffects()
 		{
-			float xStart = -_levelBounds.extents.x;
-			float yStart = -_levelBounds.extents.y;
+			float xStart = _levelBounds.center.x - _levelBounds.extents.x;
+			float yStart = _levelBounds.center.y - _levelBounds.extents.y;
 
 			// Example: extents.x 250 with interval 100 gives ceil(500 / 100) = 5. The <= loop then
 			// makes 6 columns at -250, -150 … 250, covering both edges.

@@ -46,9 +46,9 @@ namespace Brirario
         }
 
         /// <summary>
-        /// A squared speed under 4 means under 2 units per second; this runs every physics step,
-        /// including when not grinding, and then still reports an involuntary end to the
-        /// controller.
+        /// A squared speed under 4 means under 2 units per second. This runs only while the
+        /// grinding container is active, and the controller ignores an end when no grind is
+        /// active.
         /// </summary>
         public void FixedUpdate()
         {
@@ -104,8 +104,8 @@ namespace Brirario
             BalanceBar.transform.eulerAngles += balanceDegrees;
             // The joint slides along the rail's first Rigidbody2D found in itself or its children.
             SliderJoint2D.connectedBody = rail.GetComponentInChildren<Rigidbody2D>();
-            // This assigns the quaternion's z component, not an angle in degrees.
-            SliderJoint2D.angle = rail.transform.rotation.z;
+            // The joint's angle is in degrees, the rail's z rotation.
+            SliderJoint2D.angle = rail.transform.rotation.eulerAngles.z;
             SliderJoint2D.enabled = true;
             _grinding    = true;
             railBalancer.SetActive(true);

@@ -69,6 +69,7 @@ namespace Brirario
 
 		void OnDrawGizmos()
 		{
+			if (!_brirarioController) return;
 			DrawDebugFor(frontGroundedRayPoint);
 			DrawDebugFor(rearGroundedRayPoint);
 		}

@@ -29,7 +29,7 @@ namespace Brirario
         public void Start()
         {
             // Seeding only when the file is missing keeps existing records on later launches.
-            if (!File.Exists(Application.persistentDataPath + fileName))
+            if (!File.Exists(Path.Combine(Application.persistentDataPath, fileName)))
             {
                 SeedData();
             }
@@ -41,7 +41,7 @@ namespace Brirario
             
             // File.Create truncates, so only what is in memory now is kept; call LoadGame first if
             // the fields may be stale.
-            FileStream stream = File.Create(Application.persistentDataPath + fileName);
+            FileStream stream = File.Create(Path.Combine(Application.persistentDataPath, fileName));
 
             SaveData data = new SaveData();
             data.levelDatas = levelDatas;
@@ -54,13 +54,13 @@ namespace Brirario
 
         public void LoadGame()
         {
-            if (File.Exists(Application.persistentDataPath + fileName))
+            if (File.Exists(Path.Combine(Application.persistentDataPath, fileName)))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
                 // Restricts deserialization to the save types; a file containing any other type
                 // throws.
                 formatter.Binder = new SaveDataBinder();
-                FileStream stream = File.Open(Application.persistentDataPath + fileName, FileMode.Open);
+                using FileStream stream = File.Open(Path.Combine(Application.persistentDataPath, fileName), FileMode.Open);
                 var data = (SaveData) formatter.Deserialize(stream);
                 movementDeadzone = data.movementDeadzone;
                 levelDatas = data.levelDatas;
@@ -69,8 +69,7 @@ namespace Brirario
             }
             else
             {
-                // Fields keep their previous values when the file is missing; levelDatas may then
-                // be null for FindByName and ToString.
+                // Fields keep their previous values when the file is missing.
                 Debug.LogError("There is no save data, try seeding from the BrirarioGameManager context menu!");
             }
         }
@@ -83,9 +82,9 @@ namespace Brirario
 
         public void DeleteData()
         {
-            if (File.Exists(Application.persistentDataPath + fileName))
+            if (File.Exists(Path.Combine(Application.persistentDataPath, fileName)))
             {
-                File.Delete(Application.persistentDataPath + fileName);
+                File.Delete(Path.Combine(Application.persistentDataPath, fileName));
                 // preserve non level data
                 SeedNonLevelData();
                 Debug.Log("Data reset complete!");
@@ -109,7 +108,7 @@ namespace Brirario
             DeleteData();
             BinaryFormatter formatter = new BinaryFormatter();
             
-            FileStream stream = File.Create(Application.persistentDataPath + fileName);
+            FileStream stream = File.Create(Path.Combine(Application.persistentDataPath, fileName));
 
             SaveData data = new SaveData();
             LevelData traditionalLevelData = new LevelData();
@@ -157,10 +156,12 @@ namespace Brirario
         private void SeedNonLevelData()
         {
             BinaryFormatter formatter = new BinaryFormatter();
-            FileStream stream = File.Create(Application.persistentDataPath + fileName);
+            FileStream stream = File.Create(Path.Combine(Application.persistentDataPath, fileName));
 
             SaveData data = new SaveData();
-            // levelDatas stays null in this file until a full seed or save writes it.
+            // No level records are kept, so levelDatas is an empty array until a full seed or save
+            // writes them.
+            data.levelDatas = new LevelData[0];
             data.movementDeadzone = .25f;
             
             formatter.Serialize(stream, data);

@@ -72,8 +72,8 @@ namespace ZennoTia
                 // Fade the Image In.
                 FadeIn();
             }
-            // Else the current carousel item is still displaying
-            else
+            // Else the current carousel item is still displaying, once the first one has faded in
+            else if (currentIndex > 0)
             {
                 // Update the timer.
                 timer += Time.deltaTime;
@@ -86,7 +86,7 @@ namespace ZennoTia
                 // further fade-out starts, so the last image stays on screen.
                 return;
             }
-            else if (timer > CutsceneImages[currentIndex].DisplayTime)
+            else if (timer > CutsceneImages[Mathf.Max(currentIndex - 1, 0)].DisplayTime)
             {
                 // FadeOut takes priority next frame; each image then runs fade out, a one-frame
                 // swap, fade in, then display.
@@ -208,12 +208,13 @@ namespace ZennoTia
         }
 
         /// <summary>
-        /// Total = start delay + one fade-in and one fade-out per image + every DisplayTime.
-        /// Example: delay 1, fades 2 and 2, three images of 5 s gives 1 + 6 + 6 + 15 = 28 s.
+        /// Total = start delay + one fade-in per image + one fade-out per image but the last, which
+        /// stays on screen + every DisplayTime. Example: delay 1, fades 2 and 2, three images of
+        /// 5 s gives 1 + 6 + 4 + 15 = 26 s.
         /// </summary>
         public virtual void CalculatePlaybackDuration()
         {
-            PlaybackDuration = SceneStartDelayTime + (fadeInTime * CutsceneImages.Length) + (fadeOutTime * CutsceneImages.Length);
+            PlaybackDuration = SceneStartDelayTime + (fadeInTime * CutsceneImages.Length) + (fadeOutTime * (CutsceneImages.Length - 1));
             foreach (CutsceneImage cutsceneImage in CutsceneImages)
             {
                 PlaybackDuration += cutsceneImage.DisplayTime;

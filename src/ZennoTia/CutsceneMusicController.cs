@@ -65,8 +65,8 @@ namespace ZennoTia
                 // Fade the Music In.
                 FadeIn();
             }
-            // Else the current carousel item is still playing
-            else
+            // Else the current carousel item is still playing, once the first one has faded in
+            else if (currentIndex > 0)
             {
                 // Update the timer.
                 timer += Time.deltaTime;
@@ -79,7 +79,7 @@ namespace ZennoTia
                 // last clip keeps playing at its current volume.
                 return;
             }
-            else if (timer > CutsceneMusics[currentIndex].Duration)
+            else if (timer > CutsceneMusics[Mathf.Max(currentIndex - 1, 0)].Duration)
             {
                 // FadeOut takes priority next frame; each clip then runs fade out, a one-frame
                 // swap, fade in, then play.
@@ -184,12 +184,13 @@ namespace ZennoTia
         }
 
         /// <summary>
-        /// Total = delay + one fade-in and one fade-out per clip + every Duration. Example: delay
-        /// 1, fades 2 and 2, two clips of 20 s gives 1 + 4 + 4 + 40 = 49 s.
+        /// Total = delay + one fade-in per clip + one fade-out per clip but the last, which keeps
+        /// playing + every Duration. Example: delay 1, fades 2 and 2, two clips of 20 s gives
+        /// 1 + 4 + 2 + 40 = 47 s.
         /// </summary>
         public virtual void CalculatePlaybackDuration()
         {
-            PlaybackDuration = SceneStartDelayTime + (fadeInTime * CutsceneMusics.Length) + (fadeOutTime * CutsceneMusics.Length);
+            PlaybackDuration = SceneStartDelayTime + (fadeInTime * CutsceneMusics.Length) + (fadeOutTime * (CutsceneMusics.Length - 1));
             foreach (CutsceneMusic cutsceneMusic in CutsceneMusics)
             {
                 PlaybackDuration += cutsceneMusic.Duration;

@@ -70,8 +70,8 @@ namespace ZennoTia
                 // Fade the Text In.
                 FadeIn();
             }
-            // Else the current carousel item is still displaying
-            else
+            // Else the current carousel item is still displaying, once the first one has faded in
+            else if (currentIndex > 0)
             {
                 // Update the timer.
                 timer += Time.deltaTime;
@@ -84,7 +84,7 @@ namespace ZennoTia
                 // last message stays visible.
                 return;
             }
-            else if (timer > CutsceneMessages[currentIndex].DisplayTime)
+            else if (timer > CutsceneMessages[Mathf.Max(currentIndex - 1, 0)].DisplayTime)
             {
                 // FadeOut takes priority next frame; each message then runs fade out, a one-frame
                 // swap, fade in, then display.
@@ -180,12 +180,13 @@ namespace ZennoTia
         }
 
         /// <summary>
-        /// Total = delay + (fadeInTime + fadeOutTime) per message + all DisplayTimes. Example:
-        /// delay 1, fades 2 and 2, four messages of 3 s gives 1 + 8 + 8 + 12 = 29 s.
+        /// Total = delay + fadeInTime per message + fadeOutTime per message but the last, which
+        /// stays visible + all DisplayTimes. Example: delay 1, fades 2 and 2, four messages of 3 s
+        /// gives 1 + 8 + 6 + 12 = 27 s.
         /// </summary>
         public virtual void CalculatePlaybackDuration()
         {
-            PlaybackDuration = SceneStartDelayTime + (fadeInTime * CutsceneMessages.Length) + (fadeOutTime * CutsceneMessages.Length);
+            PlaybackDuration = SceneStartDelayTime + (fadeInTime * CutsceneMessages.Length) + (fadeOutTime * (CutsceneMessages.Length - 1));
             foreach (CutsceneMessage cutsceneMessage in CutsceneMessages)
             {
                 PlaybackDuration += cutsceneMessage.DisplayTime;

@@ -300,7 +300,10 @@ namespace MoreMountains.CorgiEngine
         public virtual void SetCurrentAim(Vector3 newAim) => CurrentAim = newAim;
     }
 
-    /// <summary>Moves along its direction at its speed.</summary>
+    /// <summary>
+    /// Moves along its direction at its speed, in tenths of a unit a second: the game's shooter
+    /// sets ten times the distance for a shot that lands in one second.
+    /// </summary>
     public class Projectile : MonoBehaviour
     {
         public float Speed = 10f;
@@ -308,7 +311,7 @@ namespace MoreMountains.CorgiEngine
         public bool speedManuallySet;
         public GameObject shooterObject;
 
-        protected virtual void Update() => transform.position += Direction * Speed * Time.deltaTime;
+        protected virtual void Update() => transform.position += Direction * (Speed / 10) * Time.deltaTime;
     }
 
     // ----- controller -----

@@ -454,8 +454,14 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>Where saves go; the host may point it at a folder. Like Unity, no trailing separator.</summary>
-        public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Brirario");
+        static string _persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Brirario");
+
+        /// <summary>Where saves go, a folder that exists, as Unity's does; the host may point it at another. Like Unity, no trailing separator.</summary>
+        public static string persistentDataPath
+        {
+            get { System.IO.Directory.CreateDirectory(_persistentDataPath); return _persistentDataPath; }
+            set => _persistentDataPath = value;
+        }
         public static void Quit() => Host.Quit();
     }
 }

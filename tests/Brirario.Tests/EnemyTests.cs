@@ -39,7 +39,7 @@ namespace Brirario.Tests
             return enemy;
         }
 
-        static GameObject Shooter()
+        static GameObject HomingProjectilePrefab()
         {
             var projectile = Host.Prefab("Projectile");
             projectile.tag = "Projectiles";
@@ -49,12 +49,17 @@ namespace Brirario.Tests
             var damage = projectile.AddComponent<BrirarioProjectileDamageOnTouch>();
             damage.DeflectionFeedbacks = LevelScene.Fx(projectile, "Deflection");
             damage.DamageCaused = 1;
+            return projectile;
+        }
+
+        static GameObject Shooter()
+        {
             var shooter = new GameObject("Shooter");
             shooter.transform.position = new Vector3(10, 8, 0);
             shooter.SetActive(false);
             shooter.AddComponent<BrirarioProjectileEnemyHealth>();
             var fire = shooter.AddComponent<AIActionFireHomingProjectile>();
-            fire.projectilePrefab = projectile;
+            fire.projectilePrefab = HomingProjectilePrefab();
             fire.TimeInState = 100;
             fire.FireFeedbacks = LevelScene.Fx(shooter, "Fire");
             shooter.AddComponent<AIBrain>().States.Add(State("Fire", fire));
@@ -277,36 +282,166 @@ namespace Brirario.Tests
             Assert.Equal(0f, bossHealth.CurrentHealth);
         }
         [Fact]
-        public void J17_ShooterLeadsTheRiderAndClearsItsAimTargetAfterTheLeadTime()
+        public void J17_ShootersFiringTogetherEachLeadTheRiderAndClearTheirAimTargetAfterTheLeadTime()
         {
             var scene = Battle(out _);
             var bullet = Host.Prefab("Bullet");
             bullet.AddComponent<Projectile>();
-            var shooter = new GameObject("Shooter");
-            shooter.SetActive(false);
-            shooter.transform.position = new Vector3(20, 10, 0);
-            var weapon = LevelScene.Child(shooter, "Weapon");
-            weapon.AddComponent<WeaponAim>();
-            weapon.AddComponent<ProjectileWeapon>().ProjectilePrefab = bullet;
-            shooter.AddComponent<CharacterHandleWeapon>().CurrentWeapon = weapon.GetComponent<Weapon>();
-            var shoot = shooter.AddComponent<BrirarioAIActionShoot>();
-            var brain = shooter.AddComponent<AIBrain>();
-            brain.States.Add(State("Shoot", shoot));
-            shooter.SetActive(true);
+            AIBrain Shooter(float x, float lead)
+            {
+                var shooter = new GameObject("Shooter");
+                shooter.SetActive(false);
+                shooter.transform.position = new Vector3(x, 10, 0);
+                var weapon = LevelScene.Child(shooter, "Weapon");
+                weapon.AddComponent<WeaponAim>();
+                weapon.AddComponent<ProjectileWeapon>().ProjectilePrefab = bullet;
+                shooter.AddComponent<CharacterHandleWeapon>().CurrentWeapon = weapon.GetComponent<Weapon>();
+                var shoot = shooter.AddComponent<BrirarioAIActionShoot>();
+                shoot.playerLeadTime = lead;
+                var brain = shooter.AddComponent<AIBrain>();
+                brain.States.Add(State("Shoot", shoot));
+                return brain;
+            }
+            var brains = new[] { Shooter(20, 1), Shooter(-20, 2) };
+            foreach (var brain in brains) brain.gameObject.SetActive(true);
             scene.BoardBody.velocity = new Vector2(5, 0);
             Run(2 / 60f);
-            var aim = brain.Target;
-            Assert.NotEqual(scene.Board.transform, aim);
-            Assert.Equal(scene.Board.transform.position.x + 5, aim.position.x, 0);
-            var projectile = Object.FindObjectOfType<Projectile>();
-            Assert.True(projectile.speedManuallySet);
-            Assert.Same(shooter, projectile.shooterObject);
-            Assert.Equal((aim.position - shooter.transform.position).magnitude * 10, projectile.Speed, 2);
-            Assert.Equal((aim.position - weapon.transform.position).normalized, projectile.Direction);
+            var aims = brains.Select(b => b.Target).ToArray();
+            Assert.NotEqual(scene.Board.transform, aims[0]);
+            Assert.Equal(scene.Board.transform.position.x + 5, aims[0].position.x, 0);
+            var projectiles = Object.FindObjectsOfType<Projectile>();
+            Assert.Equal(2, projectiles.Length);
+            for (int i = 0; i < 2; i++)
+            {
+                var shooter = brains[i].gameObject;
+                var projectile = projectiles.Single(p => p.shooterObject == shooter);
+                Assert.True(projectile.speedManuallySet);
+                Assert.Equal((aims[i].position - shooter.transform.position).magnitude * 10 / (i + 1), projectile.Speed, 2);
+                Assert.Equal((aims[i].position - shooter.transform.Find("Weapon").position).normalized, projectile.Direction);
+            }
+            var farAim = aims[1].position;
+            var farShot = projectiles.Single(p => p.shooterObject == brains[1].gameObject);
             Run(0.9f);
-            Assert.True(aim);
+            Assert.True(aims[0]);
             Run(0.3f);
-            Assert.False(aim);
+            Assert.False(aims[0]);
+            Run(0.8f);
+            Assert.True((farShot.transform.position - farAim).magnitude < 0.5f);
+        }
+
+        [Fact]
+        public void J17_AProjectileDamagesItselfOnWhatHasNoHealth()
+        {
+            var scene = Battle(out _);
+            var projectile = Object.Instantiate(HomingProjectilePrefab());
+            var damage = projectile.GetComponent<BrirarioProjectileDamageOnTouch>();
+            damage.TargetLayerMask = LevelScene.PlatformMask;
+            damage.DamageTakenEveryTime = 1;
+            var ledge = LevelScene.Child(scene.Platform.gameObject, "Ledge");
+            ledge.layer = LevelScene.PlatformLayer;
+            Host.Send(projectile, "OnTriggerEnter2D", scene.Platform);
+            Host.Send(projectile, "OnTriggerEnter2D", ledge.AddComponent<BoxCollider2D>());
+            Assert.Equal(8f, projectile.GetComponent<Health>().CurrentHealth);
+        }
+
+        [Fact]
+        public void J17_AShellAcceleratesToTheAttackPointAlikeAtEveryFrameRate()
+        {
+            var scene = Battle(out _);
+            Air(scene, 10);
+            var shell = Host.Prefab("Shell");
+            shell.AddComponent<Rigidbody2D>().gravityScale = 0;
+            var diver = new GameObject("Diver");
+            diver.SetActive(false);
+            diver.transform.position = new Vector3(30, 20, 0);
+            var brain = diver.AddComponent<AIBrain>();
+            brain.Target = LevelScene.Child(scene.Board, "AttackPoint", 3, 0).transform;
+            var time = diver.AddComponent<AIDecisionTimeInState>();
+            time.AfterTimeMin = time.AfterTimeMax = 5;
+            var accelerate = diver.AddComponent<BrirarioAIActionConstantAccelToAttackPoint>();
+            accelerate.shellPrefab = shell;
+            accelerate.SpriteRenderer = diver.AddComponent<SpriteRenderer>();
+            accelerate.AIDecisionTimeInState = time;
+            accelerate.FinalAttackPosition = new Vector3(3, 2, 0);
+            accelerate.AccelToPointFeedbacks = LevelScene.Fx(diver, "Accelerate");
+            brain.States.Add(State("Dive", accelerate));
+            diver.SetActive(true);
+            Run(1 / 60f);
+            var body = GameObject.Find("Enemy Shell").GetComponent<Rigidbody2D>();
+            Vector2 Gain(int framesPerSecond)
+            {
+                var before = body.velocity;
+                for (int i = 0; i < framesPerSecond * 0.3f; i++) Host.Frame(1f / framesPerSecond);
+                return body.velocity - before;
+            }
+            var slow = Gain(30);
+            var fast = Gain(120);
+            Assert.True(slow.x < 0 && slow.y < 0);
+            Assert.InRange(fast.x / slow.x, 0.9f, 1.1f);
+            Assert.InRange(fast.y / slow.y, 0.9f, 1.1f);
+        }
+
+        [Fact]
+        public void J17_EnemyActionsTimeEveryVisitToTheirStateAfresh()
+        {
+            var scene = Battle(out _);
+            var shooter = new GameObject("Shooter");
+            shooter.SetActive(false);
+            shooter.transform.position = new Vector3(10, 8, 0);
+            var brain = shooter.AddComponent<AIBrain>();
+            brain.Target = new GameObject("Anchor").transform;
+            var wait = shooter.AddComponent<AIActionPreAttackMovement>();
+            wait.timeInState = 0.2f;
+            wait.TransitionToState = "PreFire";
+            var pre = shooter.AddComponent<AIActionPreFireMovement>();
+            pre.TimeMoving = 0.3f;
+            pre.PositionRelativeToParent = new Vector3(0, 2, 0);
+            pre.TransitionToState = "Fire";
+            pre.TellSprite = LevelScene.Child(shooter, "Tell");
+            pre.TellFeedbacks = LevelScene.Fx(shooter, "TellFeedbacks");
+            var fire = shooter.AddComponent<AIActionFireHomingProjectile>();
+            fire.projectilePrefab = HomingProjectilePrefab();
+            fire.TimeInState = 0.2f;
+            fire.FireFeedbacks = LevelScene.Fx(shooter, "Fire");
+            var post = shooter.AddComponent<AIActionPostFireMovement>();
+            post.TimeMoving = 0.3f;
+            post.PositionRelativeToParent = new Vector3(0, 4, 0);
+            post.TransitionToState = "Wait";
+            brain.States.AddRange(new[] { State("Wait", wait), State("PreFire", pre), State("Fire", fire), State("PostAttackMovement", post) });
+
+            var flier = new GameObject("Flier");
+            flier.SetActive(false);
+            flier.transform.position = new Vector3(30, 10, 0);
+            flier.AddComponent<CharacterFly>();
+            var flierBrain = flier.AddComponent<AIBrain>();
+            var approachTime = flier.AddComponent<AIDecisionTimeInState>();
+            approachTime.AfterTimeMin = approachTime.AfterTimeMax = 0.5f;
+            var restTime = flier.AddComponent<AIDecisionTimeInState>();
+            restTime.AfterTimeMin = restTime.AfterTimeMax = 0.1f;
+            var approach = flier.AddComponent<BrirarioAIActionConstantSpeedToAttackPoint>();
+            approach.AIDecisionTimeInState = approachTime;
+            approach.DestinationPosition = new Vector2(5, 5);
+            approach.Feedbacks = LevelScene.Fx(flier, "Approach");
+            flierBrain.States.Add(new AIState { StateName = "Approach", Actions = { approach }, Transitions = { new AITransition { Decision = approachTime, TrueState = "Rest" } } });
+            flierBrain.States.Add(new AIState { StateName = "Rest", Actions = { flier.AddComponent<AIActionDoNothing>() }, Transitions = { new AITransition { Decision = restTime, TrueState = "Approach" } } });
+            Air(scene, 10);
+            shooter.SetActive(true);
+            flier.SetActive(true);
+
+            var entries = new List<(string, int)>();
+            var distances = new List<float>();
+            for (int frame = 0; frame < 126; frame++)
+            {
+                Run(1 / 60f);
+                if (entries.Count == 0 || entries[entries.Count - 1].Item1 != brain.CurrentState.StateName) entries.Add((brain.CurrentState.StateName, frame));
+                distances.Add((flier.transform.position - (scene.Board.transform.position + new Vector3(5, 5, 0))).magnitude);
+            }
+            Assert.Equal(new[] { "Wait", "PreFire", "Fire", "PostAttackMovement", "Wait", "PreFire", "Fire", "PostAttackMovement", "Wait" }, entries.Select(e => e.Item1));
+            for (int i = 0; i < 4; i++)
+                Assert.InRange((entries[i + 5].Item2 - entries[i + 4].Item2) - (entries[i + 1].Item2 - entries[i].Item2), -1, 1);
+            Assert.Equal(2, pre.TellFeedbacks.PlayCount);
+            Assert.Equal(2, fire.FireFeedbacks.PlayCount);
+            Assert.True(distances.Max() < 30);
         }
     }
 }

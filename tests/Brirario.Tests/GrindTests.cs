@@ -82,7 +82,7 @@ namespace Brirario.Tests
         }
 
         [Fact]
-        public void J09_TooSlowOrTiltedBoardsCannotGrind()
+        public void J09_TooSlowOrTiltedBoardsCannotGrindAndTheJointSlidesAlongTheRail()
         {
             var scene = Level();
             var rail = Rail();
@@ -92,6 +92,11 @@ namespace Brirario.Tests
             Assert.False(scene.Controller.IsGrinding);
             Mount(scene, rail, 8);
             Assert.True(scene.Controller.IsGrinding);
+
+            var tilted = Rail();
+            tilted.transform.rotation = Quaternion.Euler(0, 0, 20);
+            Host.Send(scene.Controller.railConnector, "OnTriggerEnter2D", tilted);
+            Assert.Equal(20f, scene.Controller.railConnector.GetComponent<SliderJoint2D>().angle, 3);
         }
 
         [Fact]

@@ -41,6 +41,9 @@ namespace Brirario.Tests
             Assert.InRange(time, 4.2f, 4.4f);
             Assert.Equal(time, scene.GameManager.GetSavedBestTime());
             Assert.Equal(new[] { System.TimeSpan.FromSeconds(time).ToString("mm\\:ss\\.f"), "You beat the best time!", "59:59.0" }, race.Select(t => t.text));
+            scene = Level(LevelTypes.Race, "Night Race", configure: (s, _) => race = Splash<RaceLevelCompleteSplash>(s, "RaceLevelCompleteSplash"));
+            RideToFinish(scene);
+            Assert.Equal("You beat the best time!", race[1].text);
 
             Text[] battle = null;
             scene = Level(LevelTypes.Battle, "Battle Level", configure: (s, _) => battle = Splash<BattleLevelCompleteSplash>(s, "BattleLevelCompleteSplash"));

@@ -42,21 +42,29 @@ namespace Brirario.Tests
             controller.maxSceneDuration = maxDuration;
             var text = root.AddComponent<CutsceneTextController>();
             text.textMeshContainer = Item<TextMeshProUGUI>(root, "Text").gameObject;
-            text.CutsceneMessages = new[] { "Once", "upon" }.Select(m => { var c = Item<CutsceneMessage>(root, m); c.Message = m; c.DisplayTime = 2; return c; }).ToArray();
+            // Each item's first entry is shown for 2 s, its second for 1 s.
+            var times = new[] { 2f, 1f };
+            text.CutsceneMessages = new[] { "Once", "upon" }.Select((m, i) => { var c = Item<CutsceneMessage>(root, m); c.Message = m; c.DisplayTime = times[i]; return c; }).ToArray();
             var image = root.AddComponent<CutsceneBackgroundImageController>();
             image.BackgroundImage = Item<SpriteRenderer>(root, "Background").gameObject;
-            var picture = Item<CutsceneImage>(root, "Picture");
-            picture.Sprite = new Sprite();
-            picture.DisplayTime = 3;
-            picture.StartingScale = Vector3.one;
-            picture.TargetScale = new Vector3(2, 2, 1);
-            image.CutsceneImages = new[] { picture };
+            image.CutsceneImages = times.Select((time, i) =>
+            {
+                var picture = Item<CutsceneImage>(root, "Picture" + i);
+                picture.Sprite = new Sprite();
+                picture.DisplayTime = time;
+                picture.StartingScale = Vector3.one;
+                picture.TargetScale = new Vector3(2, 2, 1);
+                return picture;
+            }).ToArray();
             var music = root.AddComponent<CutsceneMusicController>();
             music.audioSource = Item<AudioSource>(root, "Audio").gameObject;
-            var song = Item<CutsceneMusic>(root, "Song");
-            song.AudioClip = new AudioClip();
-            song.Duration = 4;
-            music.CutsceneMusics = new[] { song };
+            music.CutsceneMusics = times.Select((time, i) =>
+            {
+                var song = Item<CutsceneMusic>(root, "Song" + i);
+                song.AudioClip = new AudioClip();
+                song.Duration = time;
+                return song;
+            }).ToArray();
             foreach (var item in root.GetComponents<CutsceneItemController>()) item.fadeInTime = item.fadeOutTime = 0.5f;
             root.SetActive(true);
             return text;
@@ -68,24 +76,29 @@ namespace Brirario.Tests
             var text = Cutscene(30);
             var root = text.gameObject;
             var label = text.textMeshContainer.GetComponent<TextMeshProUGUI>();
-            var background = root.GetComponent<CutsceneBackgroundImageController>().BackgroundImage.GetComponent<SpriteRenderer>();
-            var audio = root.GetComponent<CutsceneMusicController>().audioSource.GetComponent<AudioSource>();
+            var images = root.GetComponent<CutsceneBackgroundImageController>();
+            var background = images.BackgroundImage.GetComponent<SpriteRenderer>();
+            var music = root.GetComponent<CutsceneMusicController>();
+            var audio = music.audioSource.GetComponent<AudioSource>();
+            float[] Shown() => new[] { label.color.a, background.color.a, audio.volume };
             Run(1.25f);
-            Assert.Equal(new[] { 7f, 5f, 6f }, root.GetComponents<CutsceneItemController>().Select(i => i.PlaybackDuration));
+            Assert.All(root.GetComponents<CutsceneItemController>(), i => Assert.Equal(5.5f, i.PlaybackDuration));
             Assert.Equal("Once", label.text);
-            Assert.InRange(label.color.a, 0.3f, 0.7f);
-            Assert.InRange(background.color.a, 0.3f, 0.7f);
-            Assert.InRange(audio.volume, 0.3f, 0.7f);
+            Assert.All(Shown(), shown => Assert.InRange(shown, 0.3f, 0.7f));
             Assert.True(audio.isPlaying);
-            Assert.Same(root.GetComponent<CutsceneBackgroundImageController>().CutsceneImages[0].Sprite, background.sprite);
+            Assert.Same(images.CutsceneImages[0].Sprite, background.sprite);
             Run(1f);
-            Assert.True(label.color.a >= 0.99f);
             Assert.InRange(background.transform.localScale.x, 1.1f, 1.9f);
+            Run(1f);
+            Assert.All(Shown(), shown => Assert.True(shown >= 0.99f));
+            Assert.Equal("Once", label.text);
             Run(0.5f);
-            Assert.InRange(label.color.a, 0.1f, 0.9f);
+            Assert.All(Shown(), shown => Assert.InRange(shown, 0.1f, 0.9f));
             Assert.Equal("Once", label.text);
             Run(0.5f);
             Assert.Equal("upon", label.text);
+            Assert.Same(images.CutsceneImages[1].Sprite, background.sprite);
+            Assert.Same(music.CutsceneMusics[1].AudioClip, audio.clip);
 
             Input.SetKey("Pause", true);
             Run(2 / 60f);
@@ -131,7 +144,7 @@ namespace Brirario.Tests
             Assert.Empty(paths.FindByName("Trick Level"));
             Assert.Contains("{20, -20}", paths.ToString());
             paths.DeleteData();
-            Assert.False(File.Exists(Application.persistentDataPath + paths.fileName));
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, paths.fileName)));
         }
 
         [Fact]

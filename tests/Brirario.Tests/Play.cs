@@ -15,7 +15,7 @@ namespace Brirario.Tests
 
         protected Play()
         {
-            // Like Unity's, the path has no trailing separator; the game's files are named after it.
+            // The game's files go in a data folder inside the temporary one.
             Application.persistentDataPath = Path.Combine(_folder, "data");
             Host.Reset();
         }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,6 +12,7 @@ namespace Brirario.Tests
         {
             var game = Records();
             var save = game.DataRepo;
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "SaveData.dat")));
             save.LoadGame();
             Assert.Equal(new[] { "Trick Level", "Race Level", "Battle Level" }, save.levelDatas.Select(l => l.displayName));
             Assert.Equal(3599f, game.GetSavedBestTimeForLevel("Race Level"));
@@ -23,7 +25,9 @@ namespace Brirario.Tests
 
             save.DeleteData();
             save.LoadGame();
-            Assert.Null(save.levelDatas);
+            Assert.Empty(save.levelDatas);
+            Assert.Null(save.FindByName("Trick Level").displayName);
+            Assert.Contains("level datas count: 0", save.ToString());
             Assert.Equal(0.25f, game.GetMovementDeadzone());
 
             save.movementDeadzone = 0.6f;

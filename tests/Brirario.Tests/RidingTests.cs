@@ -173,6 +173,18 @@ namespace Brirario.Tests
             Input.SetKey("Glide", false);
             Run(0.1f);
             Assert.True(c.isTrickStateActive("nosegrab"));
+            Input.SetAxis("ShootAxis", 1);
+            Input.SetKey("Interact", true);
+            for (int frame = 0; frame < 24; frame++)
+            {
+                Run(1 / 60f);
+                Assert.True(c.isTrickStateActive("nosegrab"));
+            }
+            Assert.Equal(2, scene.Rider.transform.Find("Feedbacks").Find("BrirarioNosegrabStart").GetComponent<MoreMountains.Feedbacks.MMFeedbacks>().PlayCount);
+            Input.SetAxis("ShootAxis", 0);
+            Input.SetKey("Interact", false);
+            Run(0.1f);
+            Assert.True(c.isTrickStateActive("nosegrab"));
             Run(0.2f);
             Assert.False(c.TrickState.AreAnyTricksActive());
             Assert.True(c.IsSafeToLandForTricks);
@@ -262,15 +274,22 @@ namespace Brirario.Tests
         }
 
         [Fact]
-        public void J07_SafeLandingCommitsAndTheHeadRayCrashes()
+        public void J07_GlideSoundFadesInTheAirSafeLandingCommitsAndTheHeadRayCrashes()
         {
             var scene = Level();
             var c = scene.Controller;
+            var glide = scene.Rider.GetComponent<GroundCollisionResolver>().GlidingSnowboardAudioSource;
+            scene.BoardBody.velocity = new Vector2(8, 0);
+            Run(0.1f);
+            Assert.Equal(0.1f, glide.volume);
             Air(scene, 4);
             scene.BoardBody.gravityScale = 1;
             Input.SetAxis("ShootAxis", 1);
             Input.SetKey("Interact", true);
-            Run(0.6f);
+            Run(0.2f);
+            Assert.InRange(glide.volume, 0.01f, 0.06f);
+            Run(0.4f);
+            Assert.Equal(0f, glide.volume);
             Input.SetAxis("ShootAxis", 0);
             Input.SetKey("Interact", false);
             Run(1f);

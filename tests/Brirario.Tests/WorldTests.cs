@@ -160,7 +160,7 @@ namespace Brirario.Tests
         }
 
         [Fact]
-        public void J23_BoostPadAddsTheRiderOncePushesOncePerCooldownOnThePlatformAndLetsGoOnExit()
+        public void J23_BoostPadAddsTheRiderOncePushesOncePerCooldownOnThePlatformAndLetsGoOnItsExitOrDeath()
         {
             var scene = Level();
             var pad = new GameObject("Pad");
@@ -172,10 +172,20 @@ namespace Brirario.Tests
             Host.Send(pad, "OnTriggerEnter2D", scene.BoardCollider);
             Run(0.4f);
             Assert.InRange(scene.BoardBody.velocity.x, 1.8f, 2f);
+            Host.Send(pad, "OnTriggerExit2D", new GameObject("Enemy").AddComponent<BoxCollider2D>());
+            Run(0.2f);
+            Assert.True(scene.BoardBody.velocity.x > 2.5f);
             Host.Send(pad, "OnTriggerExit2D", scene.BoardCollider);
             float left = scene.BoardBody.velocity.x;
             Run(0.2f);
             Assert.True(scene.BoardBody.velocity.x < left);
+
+            Host.Send(pad, "OnTriggerEnter2D", scene.BoardCollider);
+            scene.LevelManager.KillPlayer(scene.Rider);
+            Run(2.5f);
+            float respawned = scene.BoardBody.velocity.x;
+            Run(0.5f);
+            Assert.True(scene.BoardBody.velocity.x < respawned);
         }
 
         [Fact]
