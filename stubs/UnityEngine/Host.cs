@@ -454,13 +454,15 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string _persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Brirario");
+        static string _persistentDataPath;
 
-        /// <summary>Where saves go, a folder that exists, as Unity's does; the host may point it at another. Like Unity, no trailing separator.</summary>
+        static Application() => persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Brirario");
+
+        /// <summary>Where saves go, a folder made when the path is set, as Unity's always exists; the host may point it at another. Like Unity, no trailing separator.</summary>
         public static string persistentDataPath
         {
-            get { System.IO.Directory.CreateDirectory(_persistentDataPath); return _persistentDataPath; }
-            set => _persistentDataPath = value;
+            get => _persistentDataPath;
+            set { System.IO.Directory.CreateDirectory(value); _persistentDataPath = value; }
         }
         public static void Quit() => Host.Quit();
     }
