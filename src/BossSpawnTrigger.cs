@@ -27,11 +27,11 @@ namespace Brirario
                 _collider2D = gameObject.GetComponent<BoxCollider2D>();
 
             // These are extents, or half sizes, so they are doubled to give the cube's full size.
-            var _bounds = _collider2D.bounds.extents;
+            var extents = _collider2D.bounds.extents;
 
             Gizmos.color = new Color(MMColors.Red.r, MMColors.Red.g, MMColors.Red.b, 0.33f);
 
-            Gizmos.DrawCube(transform.position, new Vector3(_bounds.x*2,_bounds.y*2,1));
+            Gizmos.DrawCube(transform.position, new Vector3(extents.x*2,extents.y*2,1));
             // Debug.DrawLine only shows in the Scene view.
             Debug.DrawLine(transform.position, bossSpawnPoint.position, MMColors.Red);
             Gizmos.color = MMColors.Red;

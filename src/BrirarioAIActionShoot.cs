@@ -83,20 +83,20 @@ namespace Brirario
 			
 			// Search for all projectiles in the scene
 			var bullets = Object.FindObjectsOfType<Projectile>();
-			GameObject smokeObject = null;
+			GameObject bulletObject = null;
 			foreach (var bullet in bullets)
 			{
 				// Find the newly spawned projectile and change its vertical and horizontal speed so it hits the target
 				if (!bullet.speedManuallySet)
 				{
-					smokeObject = bullet.gameObject;
+					bulletObject = bullet.gameObject;
 					bullet.speedManuallySet = true;
 					break;
 				}
 			}
 			
 			// Still looking for projectile, try again next fixed update
-			if (smokeObject == null) 
+			if (bulletObject == null) 
 			{
 				// If nothing is found, this starts a fresh coroutine that waits one more fixed
 				// step, and keeps doing so until a projectile appears.
@@ -105,7 +105,7 @@ namespace Brirario
 			// We found the projectile, adjust the speed so it hits at the target
 			else
 			{
-				Projectile = smokeObject.GetComponent<Projectile>();
+				Projectile = bulletObject.GetComponent<Projectile>();
 				// The projectile detonator counts the shooter object as himself. 
 				// We need to update this so it doesn't hit itself and detonate instantly
 				Projectile.shooterObject = this.gameObject;

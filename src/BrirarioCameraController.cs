@@ -98,10 +98,10 @@ namespace Brirario
             while (moveDurationElapsed < moveDuration)
             {
                 float t = moveDurationElapsed / moveDuration;
-                float y = Mathf.Lerp(start_x, end_x, t);
+                float screenX = Mathf.Lerp(start_x, end_x, t);
                 t = Mathf.Sin (t * Mathf.PI * 0.5f);
                 
-                (CinemachineComponentBase as CinemachineFramingTransposer).m_ScreenX = y;
+                (CinemachineComponentBase as CinemachineFramingTransposer).m_ScreenX = screenX;
 
                 moveDurationElapsed += Time.deltaTime;
                 yield return null;

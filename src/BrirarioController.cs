@@ -351,7 +351,7 @@ namespace Brirario
         public void PredefinedDirectionalBoost(bool forward, float force)
         {
             float angle = 0;
-            float negatively = 270;
+            float downAngle = 270;
             if (!forward)
             {
                 angle = 180;
@@ -359,7 +359,7 @@ namespace Brirario
 
             ApplyForce(NormalizedDirectionOf(angle) * force);
             
-            ApplyForce(NormalizedDirectionOf(negatively));
+            ApplyForce(NormalizedDirectionOf(downAngle));
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace Brirario
         public void Boost(float force)
         {
             float angle = 0;
-            float negatively = 270;
+            float downAngle = 270;
             if (!_brirarioCharacter.IsFacingRight)
             {
                 angle = 180;
@@ -379,7 +379,7 @@ namespace Brirario
             if (!IsGrinding)
             {
                 ApplyForce(NormalizedDirectionOf(angle) * force);
-                ApplyForce(NormalizedDirectionOf(negatively));
+                ApplyForce(NormalizedDirectionOf(downAngle));
             }
             else
             {

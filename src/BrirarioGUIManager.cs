@@ -133,7 +133,7 @@ namespace Brirario
 		/// <param name="pickupMultiplier">The pickup multiplier</param>
 		public void UpdatePickupMultiplierDisplay(int pickupMultiplier)
 		{
-			UITextManager.UpdatePickupMultiplayerDisplay(pickupMultiplier);
+			UITextManager.UpdatePickupMultiplierDisplay(pickupMultiplier);
 		}
 
 	}

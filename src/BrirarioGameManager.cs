@@ -218,16 +218,16 @@ namespace Brirario
             
             
             var scoreEventManager = BrirarioLevelManager.Instance.GetComponent<ScoreEventManager>();
-            var comittedScore = scoreEventManager.CommittedScore;
+            var committedScore = scoreEventManager.CommittedScore;
 
             // Only a strictly higher score is saved. A tie keeps the old record.
-            if (comittedScore > compareToSaved)
+            if (committedScore > compareToSaved)
             {
-                SaveHiScore(comittedScore);
+                SaveHiScore(committedScore);
             }
             
             MMEventManager.TriggerEvent(
-                new GUIEvent(GUIEvent.GUIEventTypes.FinishTrickLevel, comittedScore, compareToSaved));
+                new GUIEvent(GUIEvent.GUIEventTypes.FinishTrickLevel, committedScore, compareToSaved));
             
             ShutdownLevel();
         }

@@ -92,7 +92,7 @@ namespace Brirario
 		}
 
 		private ScoreEventManager _scoreEventManager;
-		private PrecipitationManager _precipitationManger;
+		private PrecipitationManager _precipitationManager;
 		private PlatformSpawnManager _platformSpawnManager;
 		private BossManager _bossManager;
 		private bool _levelCompleteStarted;
@@ -109,7 +109,7 @@ namespace Brirario
 			base.Awake();
 
 			_scoreEventManager = GetComponent<ScoreEventManager>();
-			_precipitationManger = GetComponent<PrecipitationManager>();
+			_precipitationManager = GetComponent<PrecipitationManager>();
 			// Kept so SoloModeRestart can return the bounds to their start state after
 			// UpdateLevelBounds has moved them.
 			_originalBounds = LevelBounds;
@@ -184,8 +184,8 @@ namespace Brirario
 
 		private void ConfigureScoreEventManager()
 		{
-			var singleCharacter = GetComponent<ScoreEventManager>();
-			singleCharacter.SetBrirarioBoost(BrirarioCharacter.gameObject.GetComponent<BrirarioBoost>());
+			var scoreEventManager = GetComponent<ScoreEventManager>();
+			scoreEventManager.SetBrirarioBoost(BrirarioCharacter.gameObject.GetComponent<BrirarioBoost>());
 		}
 
 
@@ -639,7 +639,7 @@ namespace Brirario
 
 		public SnowParticleContainer GetAvailableSnowParticleContainer()
 		{
-			return _precipitationManger.GetAvailableSnowParticleContainer();
+			return _precipitationManager.GetAvailableSnowParticleContainer();
 		}
 
 		public void PlaceNextPlatform(Vector3 spawnPosition)

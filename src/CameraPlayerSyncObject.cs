@@ -38,10 +38,10 @@ namespace Brirario
                 _spriteWidth = SpriteScaleOverride;
         }
 
-        public void SetZoom(float x, float y)
+        public void SetZoom(float minZoom, float maxZoom)
         {
-            _minZoom = x;
-            _maxZoom = y;
+            _minZoom = minZoom;
+            _maxZoom = maxZoom;
         }
 
         public void SetCamera(Camera camera)

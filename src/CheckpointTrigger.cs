@@ -62,7 +62,7 @@ namespace Brirario
             {
                 _collider2D = gameObject.GetComponent<BoxCollider2D>();
             }
-            Vector3 bounds = _collider2D.bounds.extents;
+            Vector3 extents = _collider2D.bounds.extents;
 
             // Draw collider bounds
             Gizmos.color = new Color(MMColors.LimeGreen.r, 
@@ -71,8 +71,8 @@ namespace Brirario
                                     .33f);
             
             Gizmos.DrawCube(transform.position, 
-                            new Vector3(bounds.x * 2f,
-                                                        bounds.y * 2f, 
+                            new Vector3(extents.x * 2f,
+                                                        extents.y * 2f, 
                                                         1f));
             
             // Draw connecting line

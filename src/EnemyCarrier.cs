@@ -78,9 +78,9 @@ namespace Brirario
         {
             // The first coordinate uses half the view width and the second half the height, each
             // inset by twice the sprite width.
-            var y = Camera.orthographicSize * Screen.width / Screen.height - (2f * _spriteWidth);
-            var x = Camera.orthographicSize - 2f * _spriteWidth;
-            PerformTransform(y, x);
+            var deltaX = Camera.orthographicSize * Screen.width / Screen.height - (2f * _spriteWidth);
+            var deltaY = Camera.orthographicSize - 2f * _spriteWidth;
+            PerformTransform(deltaX, deltaY);
         }
 
         // Shuffle the list of objects

@@ -24,7 +24,7 @@ namespace Brirario
             "The amount to change the angle based on speed. If player is going 1 u/s, then the particle launch angle will be baseLaunchAngle - 1 * launchArcFactor")]
         public float launchArcFactor = -15f;
 
-        private ParticleSystem TallRoosterTailSystem;
+        private ParticleSystem GrindSparksSystem;
 
         private ParticleSystem.MainModule main;
         private ParticleSystem.EmissionModule emission;
@@ -33,7 +33,7 @@ namespace Brirario
 
         public void Start()
         {
-            TallRoosterTailSystem = gameObject.GetComponent<ParticleSystem>();
+            GrindSparksSystem = gameObject.GetComponent<ParticleSystem>();
             localStartingX = gameObject.transform.localPosition.x;
         }
 
@@ -41,7 +41,7 @@ namespace Brirario
         {
             // Module structs write through to the particle system, so assigning to this copy
             // changes the emitter.
-            emission = TallRoosterTailSystem.emission;
+            emission = GrindSparksSystem.emission;
 
             // When not grinding only the rate is zeroed; the other module settings are kept.
             if (!_brirarioController.IsGrinding)
@@ -82,7 +82,7 @@ namespace Brirario
 
         private void SetStartSpeed()
         {
-            main = TallRoosterTailSystem.main;
+            main = GrindSparksSystem.main;
 
             // At 4 u/s the rate is 40, the start speed is 6 and the arc is -60. The int cast
             // truncates, so 3.9 u/s gives 5.85, which becomes 5.
@@ -91,7 +91,7 @@ namespace Brirario
 
         private void SetArc()
         {
-            shape = TallRoosterTailSystem.shape;
+            shape = GrindSparksSystem.shape;
             shape.arc = _brirarioController.Velocity.magnitude * launchArcFactor;
         }
     }

@@ -73,8 +73,7 @@ namespace Brirario
         /// <param name="groundContactEvent"></param>
         public virtual void OnMMEvent(GroundContactEvent groundContactEvent)
         {
-            // The coroutine name is HandleCrash, but it handles every contact type listed below.
-            StartCoroutine(HandleCrash(groundContactEvent));
+            StartCoroutine(HandleGroundContact(groundContactEvent));
         }
 
         /// <summary>
@@ -82,7 +81,7 @@ namespace Brirario
         /// </summary>
         /// <param name="groundContactEvent"></param>
         /// <returns></returns>
-        IEnumerator HandleCrash(GroundContactEvent groundContactEvent)
+        IEnumerator HandleGroundContact(GroundContactEvent groundContactEvent)
         {
             switch (groundContactEvent.EventType)
             {

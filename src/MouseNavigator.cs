@@ -13,7 +13,7 @@ namespace Brirario
         CinemachineVirtualCamera _virtualCamera;
         BrirarioCameraController _brirarioCameraController;
 
-        float defaultOrhtgraphicSize = 100f;
+        float defaultOrthographicSize = 100f;
         Transform followable;
         public GameObject mouseTargetPrefab;
         GameObject mouseTarget;

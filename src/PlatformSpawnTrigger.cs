@@ -54,13 +54,13 @@ namespace Brirario
                 _collider2D = gameObject.GetComponent<BoxCollider2D>();
             }
             
-            Vector3 bounds = _collider2D.bounds.extents;
+            Vector3 extents = _collider2D.bounds.extents;
 
             // Draw collider bounds
             Gizmos.color = new Color(MMColors.Orange.r, MMColors.Orange.g, MMColors.Orange.b, .33f);
             // Extents are half sizes, so doubling gives the full box: extents of (50, 10) draw a
             // 100 by 20 cube.
-            Gizmos.DrawCube(transform.position, new Vector3(bounds.x * 2f, bounds.y * 2f, 1f));
+            Gizmos.DrawCube(transform.position, new Vector3(extents.x * 2f, extents.y * 2f, 1f));
             
             // Draw connecting line
             Debug.DrawLine(transform.position, platformSpawnPoint.position, MMColors.Orange);

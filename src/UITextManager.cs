@@ -116,7 +116,7 @@ namespace Brirario
             CurrentComboMultiplierText.text = string.Format("{0}x", val);
         }
 
-        public void UpdatePickupMultiplayerDisplay(int val)
+        public void UpdatePickupMultiplierDisplay(int val)
         {
             // Multipliers of 1 or less are hidden. A value of 3 shows "X 3".
             if (val <= 1)
