@@ -17,7 +17,7 @@ namespace Brirario
 		/// </summary>
 		public override void OnEnterState()
 		{
-			GameObject newWeapon = (GameObject)Instantiate(projectilePrefab, transform.position, Quaternion.identity);
+			GameObject newWeapon = Instantiate(projectilePrefab, transform.position, Quaternion.identity);
 			BrirarioProjectileDamageOnTouch damageOnTouch = newWeapon.GetComponent<BrirarioProjectileDamageOnTouch>();
 			damageOnTouch.Owner = gameObject;
 

@@ -33,7 +33,7 @@ namespace Brirario
 
 		protected void FireProjectile()
 		{
-			GameObject newWeapon = (GameObject)Instantiate(projectilePrefab, transform.position, Quaternion.identity);
+			GameObject newWeapon = Instantiate(projectilePrefab, transform.position, Quaternion.identity);
 			BrirarioProjectileDamageOnTouch damageOnTouch = newWeapon.GetComponent<BrirarioProjectileDamageOnTouch>();
 			damageOnTouch.Owner = gameObject;
 

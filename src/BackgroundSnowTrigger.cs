@@ -60,7 +60,7 @@ namespace Brirario
 
 			ParticleSystem.EmissionModule FPSEmission = foregroundParticleSystemPrefab.emission;
 			// The emission rate is picked at random between Min and Max.
-			FPSEmission.rateOverTime = new ParticleSystem.MinMaxCurve((float)ForegroundEmissionRateOverTimeMin, (float)ForegroundEmissionRateOverTimeMax);
+			FPSEmission.rateOverTime = new ParticleSystem.MinMaxCurve(ForegroundEmissionRateOverTimeMin, ForegroundEmissionRateOverTimeMax);
 			
 			foregroundSystem = Instantiate(foregroundParticleSystemPrefab, particleSystemSpawnPoint.position, foregroundParticleSystemPrefab.transform.rotation).GetComponent<ParticleSystem>();
 		}
@@ -78,7 +78,7 @@ namespace Brirario
 			BPSMain.maxParticles = BackgroundMaxParticles;
 
 			ParticleSystem.EmissionModule BPSEmission = backgroundParticleSystemPrefab.emission;
-			BPSEmission.rateOverTime = new ParticleSystem.MinMaxCurve((float)BackgroundEmissionRateOverTimeMin, (float)BackgroundEmissionRateOverTimeMax);
+			BPSEmission.rateOverTime = new ParticleSystem.MinMaxCurve(BackgroundEmissionRateOverTimeMin, BackgroundEmissionRateOverTimeMax);
 
 			backgroundSystem = Instantiate(backgroundParticleSystemPrefab, particleSystemSpawnPoint.position, backgroundParticleSystemPrefab.transform.rotation).GetComponent<ParticleSystem>();
 		}

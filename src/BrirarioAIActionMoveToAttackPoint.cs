@@ -92,7 +92,7 @@ namespace Brirario
 			SpriteRenderer.enabled = true;
 			
 			// Destroy the shell
-			Destroy((moveableShell));
+			Destroy(moveableShell);
 		}
 	}
 }

@@ -23,8 +23,7 @@ namespace Brirario
 		{
 			// A FrameInterval of zero would throw here, so it must stay positive.
 			if(Time.frameCount % FrameInterval == 0){
-				Vector3 x = _brirarioController.CurrentPosition.TransformPoint(Vector3.zero);
-				PathTraceManager.Instance.AddPoint((Vector2)x);
+				PathTraceManager.Instance.AddPoint(_brirarioController.CurrentPosition.TransformPoint(Vector3.zero));
 			}
 		}
 	}

@@ -101,10 +101,7 @@ namespace Brirario
 
         private void OnApplicationQuit()
         {
-            PathTraceManager pathTraceManager = gameObject.GetComponent<PathTraceManager>();
-
-            // Saves the path under the current level's name. The local pathTraceManager is not
-            // used.
+            // Saves the path under the current level's name.
             if (MMSingleton<PathTraceManager>.Instance)
             {
                 MMSingleton<PathTraceManager>.Instance.SavePath(BrirarioLevelManager.Instance.DisplayName);
@@ -185,18 +182,14 @@ namespace Brirario
             if(savedTime.Equals(0f)) 
                 savedTime = 100000000000;
 
-            // The old best time is kept for the GUI event, so the screen can compare it against
-            // the new time.
-            var compareSavedTime = savedTime;
-
-            if (currentTime < compareSavedTime)
+            if (currentTime < savedTime)
             {
                 SaveBestTime(currentTime);
             }
             
             
             MMEventManager.TriggerEvent(
-                new GUIEvent(GUIEvent.GUIEventTypes.FinishRaceLevel, currentTime, compareSavedTime));
+                new GUIEvent(GUIEvent.GUIEventTypes.FinishRaceLevel, currentTime, savedTime));
             
             // Freezes time and the character after the result event is sent.
             ShutdownLevel();
@@ -214,20 +207,19 @@ namespace Brirario
             // An int never equals null, so the saved score is used as stored.
             if(savedScore.Equals(null)) 
                 savedScore = 0;
-            var compareToSaved = savedScore;
             
             
             var scoreEventManager = BrirarioLevelManager.Instance.GetComponent<ScoreEventManager>();
             var committedScore = scoreEventManager.CommittedScore;
 
             // Only a strictly higher score is saved. A tie keeps the old record.
-            if (committedScore > compareToSaved)
+            if (committedScore > savedScore)
             {
                 SaveHiScore(committedScore);
             }
             
             MMEventManager.TriggerEvent(
-                new GUIEvent(GUIEvent.GUIEventTypes.FinishTrickLevel, committedScore, compareToSaved));
+                new GUIEvent(GUIEvent.GUIEventTypes.FinishTrickLevel, committedScore, savedScore));
             
             ShutdownLevel();
         }
@@ -240,20 +232,19 @@ namespace Brirario
             var savedScore = GetTotalKillsForLevel(BrirarioLevelManager.Instance.DisplayName);
             if(savedScore.Equals(null)) 
                 savedScore = 0;
-            var compareToSaved = savedScore;
             
             var enemyEventManager = BrirarioLevelManager.Instance
                 .GetComponent<EnemyEventManager>();
 
             // Only melee and projectile kills are counted together.
             var totalKills = enemyEventManager.MeleeKills + enemyEventManager.ProjectileKills;
-            if (totalKills > compareToSaved)
+            if (totalKills > savedScore)
             {
                 SaveTotalKills(totalKills);
             }
             
             MMEventManager.TriggerEvent(
-                new GUIEvent(GUIEvent.GUIEventTypes.FinishBattleLevel, totalKills, compareToSaved));
+                new GUIEvent(GUIEvent.GUIEventTypes.FinishBattleLevel, totalKills, savedScore));
             
             ShutdownLevel();
         }

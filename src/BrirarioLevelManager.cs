@@ -173,7 +173,7 @@ namespace Brirario
 			{
 				// Created at the origin; RegularSpawnSingleCharacter moves it to the entry point
 				// or checkpoint later.
-				BrirarioCharacter = (BrirarioCharacter)Instantiate(brirarioPlayerPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
+				BrirarioCharacter = Instantiate(brirarioPlayerPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
 				BrirarioCharacter.name = brirarioPlayerPrefab.name;
 				if (brirarioPlayerPrefab.CharacterType != Character.CharacterTypes.Player)
 				{

@@ -94,7 +94,7 @@ namespace Brirario
         protected override void OnTriggerExit2D(Collider2D collider)
         {
             // Skip any collider but the snowboard's, as on entry
-            if (collider.gameObject.gameObject.name != "Snowboard Collider")
+            if (collider.gameObject.name != "Snowboard Collider")
                 return;
             
             // The exit uses the last controller stored on entry, not one taken from the exiting

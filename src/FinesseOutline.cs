@@ -27,9 +27,7 @@ namespace Brirario
             
             // Outside normal time the time scale picks the gradient position, so slower time moves
             // toward the start colour; the gradient clamps values outside 0 to 1.
-            float viggy = Time.timeScale;
-            
-            _spriteRenderer.color = OffToOn.Evaluate(viggy);
+            _spriteRenderer.color = OffToOn.Evaluate(Time.timeScale);
         }
     }
 }

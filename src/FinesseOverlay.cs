@@ -28,10 +28,9 @@ namespace Brirario
             }
             else
             {
-                float n = Time.timeScale;
                 // Time scale is used as the gradient position: 0.5 gives the midpoint. Values
                 // above 1 are clamped to the end colour.
-                _spriteRenderer.color = OffToOn.Evaluate(n);
+                _spriteRenderer.color = OffToOn.Evaluate(Time.timeScale);
             }
         }
     }

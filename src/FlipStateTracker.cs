@@ -83,11 +83,11 @@ namespace Brirario
                 // way the player is facing.
                 if (_brirarioController.IsFacingRight)
                 {
-                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "frontflip", (float)FrontflipScore, true));
+                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "frontflip", FrontflipScore, true));
                 }
                 else
                 {
-                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "backflip", (float)BackflipScore, true));
+                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "backflip", BackflipScore, true));
                 }
                 // Resetting after each flip lets several flips in one jump each score separately.
                 ResetRotation();
@@ -96,11 +96,11 @@ namespace Brirario
             {
                 if (_brirarioController.IsFacingRight)
                 {
-                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "backflip", (float)BackflipScore, true));
+                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "backflip", BackflipScore, true));
                 }
                 else
                 {
-                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "frontflip", (float)FrontflipScore, true));
+                    MMEventManager.TriggerEvent(new ScoreEvent(ScoreEvent.ScoreEventTypes.AddTrickScore, "frontflip", FrontflipScore, true));
                 }
                 ResetRotation();
             }

@@ -35,7 +35,7 @@ namespace Brirario
             // The manager is found by the object name "UICamera" each time this component is
             // enabled, so renaming that object or removing the component breaks every GUI event
             // below.
-            BrirarioGUIManager = GameObject.Find("UICamera").GetComponent<BrirarioGUIManager>() as BrirarioGUIManager;
+            BrirarioGUIManager = GameObject.Find("UICamera").GetComponent<BrirarioGUIManager>();
             // Subscribes to GUIEvent through EventRegister; OnDisable must stop listening with the
             // same type so a disabled manager no longer receives events.
             EventRegister.MMEventStartListening<GUIEvent>(this);

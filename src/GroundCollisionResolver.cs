@@ -277,8 +277,6 @@ namespace Brirario
 			{
 				timeExpired += Time.fixedDeltaTime;
 				
-				float floatedSin = Mathf.Sin(timeExpired / timeToFade * Mathf.PI * 0.5f);
-				
 				float vol = Mathf.Lerp(startingVolume, targetVolume, timeExpired / timeToFade);
 				GlidingSnowboardAudioSource.volume = vol;
 				yield return null;

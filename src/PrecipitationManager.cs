@@ -46,7 +46,7 @@ namespace Brirario
 			{
 				for (int x = 0; x <= xCellCount; x++)
 				{
-					GameObject iteratedContainer = (GameObject)Instantiate(PrecipitationContainerPrefab, new Vector3(xStart + (x * PrecipitationTileInterval), yStart + (y * PrecipitationTileInterval), 0), Quaternion.identity);
+					GameObject iteratedContainer = Instantiate(PrecipitationContainerPrefab, new Vector3(xStart + (x * PrecipitationTileInterval), yStart + (y * PrecipitationTileInterval), 0), Quaternion.identity);
 					iteratedContainer.SetActive(true);
 					iteratedContainer.transform.parent = PrecipitationContainerContainer.transform;
 				}
