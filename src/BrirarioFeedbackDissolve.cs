@@ -30,8 +30,8 @@ namespace Brirario
         IEnumerator DimFade()
         {
             float fadeDurationElapsed = 0f;
-            // Starts above MinValue so the loop always runs at least once.
-            float fade = 1.2f;
+            // Starts at MaxValue, above MinValue, so the loop always runs at least once.
+            float fade = MaxValue;
             
             // Runs until the lerp reaches MinValue, which takes DissolveDuration seconds. Zero
             // gives NaN and the loop never ends.

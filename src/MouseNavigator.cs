@@ -69,9 +69,9 @@ namespace Brirario
                 // then 4.
                 _virtualCamera.transform.position =
                     (_virtualCamera.transform.position + mouseTarget.transform.position) / 2f;
-                // The zoom is forced to 100 while dragging and is not restored when the edge hands
-                // control back.
-                _virtualCamera.m_Lens.OrthographicSize = 100;
+                // The zoom is forced to the default of 100 while dragging and is not restored when
+                // the edge hands control back.
+                _virtualCamera.m_Lens.OrthographicSize = defaultOrthographicSize;
 
                 _brirarioCameraController.enabled = false;
             }
