@@ -14,7 +14,7 @@ namespace Brirario
     /// This has to be done somewhere, so it's in the GameManager.  PauseMethods was used to implement this.
     /// </summary>
     [AddComponentMenu("Brirario/Scripts/Utils/Brirario Game Manager")]
-    public class BrirarioGameManager : global::MoreMountains.CorgiEngine.GameManager
+    public class BrirarioGameManager : GameManager
     {
         [MMReadOnly] public SaveSerial DataRepo;
         
@@ -102,9 +102,9 @@ namespace Brirario
         private void OnApplicationQuit()
         {
             // Saves the path under the current level's name.
-            if (MMSingleton<PathTraceManager>.Instance)
+            if (PathTraceManager.Instance)
             {
-                MMSingleton<PathTraceManager>.Instance.SavePath(BrirarioLevelManager.Instance.DisplayName);
+                PathTraceManager.Instance.SavePath(BrirarioLevelManager.Instance.DisplayName);
             }
         }
 

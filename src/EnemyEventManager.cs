@@ -107,7 +107,7 @@ namespace Brirario {
 					}
 
 					// Relies on a BossManager instance with a boss already spawned.
-					MMSingleton<BossManager>.Instance.TriggerAttack();
+					BossManager.Instance.TriggerAttack();
 					break;
 				case EnemyEvent.EnemyEventTypes.KillBossWeapon:
 					if (DebugMode)
